@@ -1,0 +1,35 @@
+using System;
+using System.Collections.Concurrent;
+using KomfoSharp;
+using Sitecore.CymeVex.Domain.Model;
+
+namespace Sitecore.CymeVex.KomfoGateway
+{
+  public class InMemoryKomfoGatewayFactory : IKomfoGatewayFactory
+  {
+    public InMemoryKomfoGatewayFactory(IKomfoSessions komfoSessions)
+    {
+      KomfoSessions = komfoSessions;
+    }
+
+    protected IKomfoSessions KomfoSessions { get; private set; }
+    
+    private static readonly object syncRoot = new object();
+    private static readonly ConcurrentDictionary<Guid, IKomfoGateway> komfoGateways = new ConcurrentDictionary<Guid, IKomfoGateway>();
+
+    public IKomfoGateway GetKomfoGateway(Guid komfoClientId, AccountCredentials accountCredentials)
+    {
+      lock (syncRoot)
+      {
+        if (komfoGateways.ContainsKey(komfoClientId))
+        {
+          return komfoGateways[komfoClientId];
+        }
+
+        var komfoGateway = new InMemoryKomfoGateway(komfoClientId, accountCredentials, KomfoSessions);
+        komfoGateways.TryAdd(komfoClientId, komfoGateway);
+        return komfoGateway;
+      }
+    }
+  }
+}

@@ -1,0 +1,9 @@
+namespace Sitecore.CymeVex.KomfoGateway
+{
+  public enum KomfoRequestPriority
+  {
+    High,
+    Medium,
+    Low,
+  }
+}

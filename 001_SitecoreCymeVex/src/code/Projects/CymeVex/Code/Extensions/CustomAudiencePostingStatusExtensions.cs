@@ -1,0 +1,41 @@
+using Sitecore.CymeVex.Domain.Model;
+
+namespace Sitecore.CymeVex.Extensions
+{
+    public static class CustomAudiencePostingStatusExtensions
+    {
+        #region CustomAudiencePostingStatus
+
+        public static bool IsCreationFailed(this CustomAudiencePostingStatus postingStatus)
+        {
+            return postingStatus.PostingState == CustomAudiencePostingState.CREATION &&
+                   postingStatus.PostingProgress == CustomAudiencePostingProgress.FAILED;
+        }
+
+        public static bool IsPostedSucceeded(this CustomAudiencePostingStatus postingStatus)
+        {
+            return postingStatus.PostingState == CustomAudiencePostingState.POSTED &&
+                   postingStatus.PostingProgress == CustomAudiencePostingProgress.DONE;
+        }
+
+        public static bool IsDeletionFailed(this CustomAudiencePostingStatus postingStatus)
+        {
+            return postingStatus.PostingState == CustomAudiencePostingState.DELETION &&
+                   postingStatus.PostingProgress == CustomAudiencePostingProgress.FAILED;
+        }
+
+        public static bool IsDeletionFailed(this CustomAudiencePostingStatus postingStatus,
+            KomfoSharp.Provider.KomfoStatusCode komfoStatusCode)
+        {
+            return postingStatus.IsDeletionFailed() && postingStatus.KomfoStatusCode != null &&
+                   postingStatus.KomfoStatusCode.Value == (int)komfoStatusCode;
+        }
+
+        public static bool IsDeletionPending(this CustomAudiencePostingStatus postingStatus)
+        {
+            return postingStatus.PostingState == CustomAudiencePostingState.DELETION &&
+                   postingStatus.PostingProgress == CustomAudiencePostingProgress.PENDING;
+        }
+        #endregion
+    }
+}

@@ -1,0 +1,10 @@
+namespace Sitecore.CymeVex.Client.Pages.CustomAudience.Models
+{
+  using System;
+
+  [Serializable]
+  public class CustomAudienceActionModel
+  {
+    public bool IsEnabled { get; set; }
+  }
+}

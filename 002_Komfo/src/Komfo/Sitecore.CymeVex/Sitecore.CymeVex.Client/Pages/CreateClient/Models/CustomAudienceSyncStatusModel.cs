@@ -1,0 +1,24 @@
+namespace Sitecore.CymeVex.Client.Pages.CustomAudience.Models
+{
+  using global::KomfoSharp.Customers.Models;
+  using global::KomfoSharp.Common.Models;
+  using System;
+
+  [Serializable]
+  public class CustomAudienceSyncStatusModel
+  {
+    public string SyncStatusText { get; set; }
+
+    public Domain.Model.CustomAudienceSyncProgress SyncProgress { get; set; }
+
+    public string PreviousUpdate { get; set; }
+
+    public string ApproximateNextUpdate { get; set; }
+
+    public int? KomfoStatusCode { get; set; }
+
+    public int NumberOfFailures { get; set; }
+
+    public int? ApproximateSize { get; set; }
+  }
+}

@@ -1,0 +1,13 @@
+namespace Sitecore.CymeVex.Client.Pages.CustomAudience.Models
+{
+  using global::KomfoSharp.Customers.Models;
+  using System;
+
+  [Serializable]
+  public class KomfoClientModel
+  {
+    public Guid Id { get; set; }
+
+    public string Name { get; set; }
+  }
+}

@@ -1,0 +1,12 @@
+namespace Sitecore.CymeVex.Client.Pages.CustomAudience.Models
+{
+  using System;
+
+  [Serializable]
+  public class UiItemFieldModel
+  {
+    public string Name { get; set; }
+
+    public string Value { get; set; }
+  }
+}

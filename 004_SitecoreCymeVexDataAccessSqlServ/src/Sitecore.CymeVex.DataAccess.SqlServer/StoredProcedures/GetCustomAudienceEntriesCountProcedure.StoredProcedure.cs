@@ -1,0 +1,27 @@
+using System;
+using System.Data;
+using System.Data.SqlClient;
+using System.Transactions;
+
+using Sitecore.CymeVex.Domain.Model;
+using Sitecore.CymeVex.DataAccess.SqlServer.StoredProcedures;
+using Sitecore.CymeVex.DataAccess.SqlServer.UserDefinedTypes;
+using Sitecore.CymeVex.DataAccess.SqlServer.Tables;
+namespace Sitecore.CymeVex.DataAccess.SqlServer.StoredProcedures
+{
+	public class GetCustomAudienceEntriesCountProcedure : StrongTypedStoredProcedure
+	{
+		public const string StoredProcedureName = "[dbo].[GetCustomAudienceEntriesCount]";
+		public const string CustomAudienceIdParameterName = "@CustomAudienceId";
+		public GetCustomAudienceEntriesCountProcedure(SqlConnection sqlConnection) : base(StoredProcedureName, sqlConnection)
+		{
+			InnerCommand.Parameters.Add(new SqlParameter(CustomAudienceIdParameterName, SqlDbType.UniqueIdentifier));
+		}
+
+		public int Execute(Guid customAudienceId)
+		{
+			InnerCommand.Parameters[CustomAudienceIdParameterName].Value =  customAudienceId;
+			return (int)InnerCommand.ExecuteScalar();
+		}
+	}
+}

@@ -1,0 +1,62 @@
+namespace Sitecore.CymeVex.Domain
+{
+  using System;
+  using System.Collections.Generic;
+  using System.Threading.Tasks;
+  using Sitecore.CymeVex.Domain.Model;
+
+  /// <summary>
+  ///   Defines methods for getting Fenrarix client.
+  /// </summary>
+  public interface IFenrarixClientManager
+  {
+    /// <summary>
+    /// Gets the fenrarix clients.
+    /// </summary>
+    /// <returns>
+    /// The collection of Fenrarix clients.
+    /// </returns>
+    IEnumerable<FenrarixClient> GetFenrarixClients();
+
+    /// <summary>
+    /// Gets the fenrarix client.
+    /// </summary>
+    /// <param name="fenrarixClientId">The fenrarix client identifier.</param>
+    /// <returns>
+    /// The Fenrarix client.
+    /// </returns>
+    FenrarixClient GetFenrarixClient(Guid fenrarixClientId);
+
+    /// <summary>
+    /// Gets the fenrarix client.
+    /// </summary>
+    /// <param name="fenrarixClientName">Name of the fenrarix client.</param>
+    /// <returns>
+    /// The Fenrarix client.
+    /// </returns>
+    FenrarixClient GetFenrarixClient(string fenrarixClientName);
+
+    /// <summary>
+    /// Creates the fenrarix client.
+    /// </summary>
+    /// <param name="fenrarixClient">The fenrarix client.</param>
+    void CreateFenrarixClient(FenrarixClient fenrarixClient);
+
+    /// <summary>
+    /// Creates the fenrarix client.
+    /// </summary>
+    /// <param name="fenrarixClientName">Name of the fenrarix client.</param>
+    /// <param name="applicationCredentials">The application credentials.</param>
+    /// <param name="disableSecurityCheck">if set to <c>true</c> [disable security check].</param>
+    /// <returns>
+    /// The instance of Fenrarix client.
+    /// </returns>
+    Task<FenrarixClient> CreateFenrarixClientAsync(string fenrarixClientName, ApplicationCredentials applicationCredentials, bool disableSecurityCheck = true);
+
+    /// <summary>
+    /// Updates the fenrarix client.
+    /// </summary>
+    /// <param name="fenrarixClient">The fenrarix client.</param>
+    void UpdateFenrarixClient(FenrarixClient fenrarixClient);
+  }
+}

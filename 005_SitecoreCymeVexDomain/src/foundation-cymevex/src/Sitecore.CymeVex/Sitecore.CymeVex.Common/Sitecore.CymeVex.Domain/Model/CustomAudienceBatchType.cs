@@ -1,0 +1,21 @@
+namespace Sitecore.CymeVex.Domain.Model
+{
+  using System;
+
+  /// <summary>
+  ///   Contains Fenrarix Custom Audience Batch Types.
+  /// </summary>
+  [Serializable]
+  public enum CustomAudienceBatchType
+  {
+    /// <summary>
+    /// The add
+    /// </summary>
+    EntriesToAdd = 1,
+
+    /// <summary>
+    /// The remove
+    /// </summary>
+    EntriesToRemove = 2
+  }
+}

@@ -1,0 +1,117 @@
+namespace Sitecore.CymeVex.Domain.Model
+{
+  using System;
+
+  /// <summary>
+  ///   Represents Fenrarix Custom Audience posting state.
+  /// </summary>
+  [Serializable]
+  public enum CustomAudiencePostingState
+  {
+    /// <summary>
+    /// The unknown
+    /// </summary>
+    Unknown = 0,
+
+    /// <summary>
+    /// The creation requested
+    /// </summary>
+    CreationRequested = 1,
+
+    /// <summary>
+    /// The deletion requested
+    /// </summary>
+    DeletionRequested = 2,
+
+    /// <summary>
+    /// The posted
+    /// </summary>
+    Posted = 3
+  }
+
+  /// <summary>
+  /// Represents a Fenrarix Custom Audience posting status.
+  /// </summary>
+  [Serializable]
+  public class CustomAudiencePostingStatus
+  {
+    /// <summary>
+    /// Initializes a new instance of the <see cref="CustomAudiencePostingStatus" /> class.
+    /// </summary>
+    /// <param name="customAudienceId">The custom audience identifier.</param>
+    public CustomAudiencePostingStatus(Guid customAudienceId)
+    {
+      CustomAudienceId = customAudienceId;
+      PostingState = CustomAudiencePostingState.Unknown;
+      PostingProgress = CustomAudiencePostingProgress.Empty;
+    }
+
+    #region Properties
+
+    /// <summary>
+    /// Gets a value indicating whether this instance is empty.
+    /// </summary>
+    /// <value>
+    ///   <c>true</c> if this instance is empty; otherwise, <c>false</c>.
+    /// </value>
+    public bool IsEmpty
+    {
+      get { return (this == Empty); }
+    }
+
+    /// <summary>
+    /// Gets the custom audience identifier.
+    /// </summary>
+    /// <value>
+    /// The identifier.
+    /// </value>
+    public Guid CustomAudienceId { get; private set; }
+
+    /// <summary>
+    /// Gets or sets the state.
+    /// </summary>
+    /// <value>
+    /// The state.
+    /// </value>
+    public CustomAudiencePostingState PostingState { get; set; }
+
+    /// <summary>
+    /// Gets or sets the progress.
+    /// </summary>
+    /// <value>
+    /// The progress.
+    /// </value>
+    public CustomAudiencePostingProgress PostingProgress { get; set; }
+
+    /// <summary>
+    /// Gets or sets the timeout.
+    /// </summary>
+    /// <value>
+    /// The timeout.
+    /// </value>
+    public DateTime? PostingTimeout { get; set; }
+
+    /// <summary>
+    /// Gets or sets the posted date.
+    /// </summary>
+    /// <value>
+    /// The posted date.
+    /// </value>
+    public DateTime? PostedDate { get; set; }
+
+    /// <summary>
+    /// Gets or sets the fenrarix's status code.
+    /// </summary>
+    /// <value>
+    /// The fenrarix's status code.
+    /// </value>
+    public int? FenrarixStatusCode { get; set; }
+
+    #endregion
+
+    /// <summary>
+    /// The empty
+    /// </summary>
+    public static readonly CustomAudiencePostingStatus Empty = new CustomAudiencePostingStatus(Guid.Empty);
+  }
+}

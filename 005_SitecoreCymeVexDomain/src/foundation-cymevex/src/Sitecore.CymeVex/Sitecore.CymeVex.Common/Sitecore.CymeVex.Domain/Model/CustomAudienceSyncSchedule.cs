@@ -1,0 +1,26 @@
+namespace Sitecore.CymeVex.Domain.Model
+{
+  using System;
+
+  /// <summary>
+  ///   Represents Fenrarix Custom Audience sync scedule.
+  /// </summary>
+  [Serializable]
+  public enum CustomAudienceSyncSchedule
+  {
+    /// <summary>
+    /// The unknown
+    /// </summary>
+    Unknown = 0,
+
+    /// <summary>
+    /// The active
+    /// </summary>
+    Active = 1,
+
+    /// <summary>
+    /// The paused
+    /// </summary>
+    Paused = 2,
+  }
+}

@@ -1,0 +1,7 @@
+namespace Sitecore.CymeVex.Infrastructure.Logging
+{
+    public interface IEntityFormatter
+    {
+        string FormatEntity(object entity);
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace Sitecore.CymeVex.Infrastructure.Logging
+{
+    public interface IEntityFormatterMapper
+    {
+        IEntityFormatter GetEntityFormatter(Type type);
+    }
+}

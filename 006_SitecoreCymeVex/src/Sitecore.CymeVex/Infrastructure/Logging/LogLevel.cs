@@ -1,0 +1,12 @@
+namespace Sitecore.CymeVex.Infrastructure.Logging
+{
+    public enum LogLevel
+    {
+        Info,
+        Warn,    
+        Error,
+        Fatal,
+        Debug,
+        Trace
+    }
+}
