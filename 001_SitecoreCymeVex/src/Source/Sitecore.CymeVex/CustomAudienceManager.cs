@@ -212,7 +212,7 @@ namespace Sitecore.CymeVex
       var postingTimeoutPeriod = ExecutingContext.Current.Configuration.Get<SettingsConfiguration>().CustomAudiencePostingTimeoutPeriod;
       switch (currentPostingStatus.PostingProgress)
       {
-        case CustomAudiencePostingProgress.NotStarted:
+        case CustomAudiencePostingProgress.Pending:
           break;
 
         case CustomAudiencePostingProgress.InProgress:
@@ -253,12 +253,12 @@ namespace Sitecore.CymeVex
       {
         switch (currentPostingStatus.PostingState)
         {
-          case CustomAudiencePostingState.NotPosted:
+          case CustomAudiencePostingState.CreationRequested:
             var postNewCustomAudienceArgs = new PostNewCustomAudiencePipelineArgs(customAudience, accountCredentials, resume);
             new PostNewCustomAudiencePipeline(this.CorePipeline).Run(postNewCustomAudienceArgs);
             break;
 
-          case CustomAudiencePostingState.DeletePending:
+          case CustomAudiencePostingState.DeletionRequested:
             var postDeleteCustomAudienceArgs = new PostDeleteCustomAudiencePipelineArgs(customAudience, accountCredentials);
             new PostDeleteCustomAudiencePipeline(this.CorePipeline).Run(postDeleteCustomAudienceArgs);
             return;
@@ -565,7 +565,7 @@ namespace Sitecore.CymeVex
         this.CustomAudienceRepository.BackupPostingStatus(customAudienceId);
       }
 
-      this.CustomAudienceRepository.UpdatePostingStatus(new CustomAudiencePostingStatus(customAudienceId) { PostingState = CustomAudiencePostingState.DeletePending, PostingProgress = CustomAudiencePostingProgress.NotStarted });
+      this.CustomAudienceRepository.UpdatePostingStatus(new CustomAudiencePostingStatus(customAudienceId) { PostingState = CustomAudiencePostingState.DeletionRequested, PostingProgress = CustomAudiencePostingProgress.Pending });
 
       ExecutingContext.Current.Log.Audit(string.Format(CultureInfo.InvariantCulture, "The request to delete the custom audience {0} is performed successfully.", customAudienceId), this);
     }

@@ -1,12 +1,10 @@
 namespace Sitecore.CymeVex.Client.Common
 {
-  using global::KomfoSharp.Customers.Models;
   using Sitecore.Abstractions;
   using Sitecore.CymeVex.Domain.Model;
   using Sitecore.ListManagement.ContentSearch.Model;
   using Sitecore.Marketing.Definitions.Campaigns;
   using Sitecore.Globalization;
-  using global::KomfoSharp.Common.Models;
 
   public interface IUiTranslate
   {

@@ -43,7 +43,7 @@ namespace Sitecore.CymeVex.DataAccess.CustomItems
             }
         }
 
-        public ID FenrarixClientId
+        public ID KomfoClientId
         {
             get
             {

@@ -70,7 +70,7 @@ namespace Sitecore.CymeVex.DataAccess.CustomItems
             }
         }
 
-        public int? FenrarixStatusCode
+        public int? KomfoStatusCode
         {
             get
             {

@@ -76,18 +76,18 @@ namespace Sitecore.CymeVex.DataAccess.CustomItems
                             break;
                         }
 
-                    case CustomAudienceSyncFields.Telephone:
+                    case CustomAudienceSyncFields.PhoneNumber:
                         {
-                            if (syncFields.HasFlag(CustomAudienceSyncFields.Telephone))
+                            if (syncFields.HasFlag(CustomAudienceSyncFields.PhoneNumber))
                             {
                                 result.Add(Telephone);
                             }
                             break;
                         }
 
-                    case CustomAudienceSyncFields.FacebookId:
+                    case CustomAudienceSyncFields.FacebookUid:
                         {
-                            if (syncFields.HasFlag(CustomAudienceSyncFields.FacebookId))
+                            if (syncFields.HasFlag(CustomAudienceSyncFields.FacebookUid))
                             {
                                 result.Add(FacebookId);
                             }
@@ -125,8 +125,8 @@ namespace Sitecore.CymeVex.DataAccess.CustomItems
             {
                 var syncField =
                     syncFieldItemID == Email ? CustomAudienceSyncFields.Email :
-                    (syncFieldItemID == Telephone ? CustomAudienceSyncFields.Telephone :
-                    (syncFieldItemID == FacebookId ? CustomAudienceSyncFields.FacebookId :
+                    (syncFieldItemID == Telephone ? CustomAudienceSyncFields.PhoneNumber :
+                    (syncFieldItemID == FacebookId ? CustomAudienceSyncFields.FacebookUid :
                     CustomAudienceSyncFields.None));
 
                 if (syncField == CustomAudienceSyncFields.None)

@@ -9,7 +9,6 @@ using Sitecore.Diagnostics;
 using Sitecore.CymeVex.Domain.Model;
 using Sitecore.CymeVex.Infrastructure;
 using Sitecore.CymeVex.Infrastructure.Extensions;
-using Sitecore.CymeVex.Infrastructure.IoC;
 using Sitecore.CymeVex.Infrastructure.Logging;
 
 namespace Sitecore.CymeVex.KomfoGateway

@@ -6,7 +6,7 @@ namespace Sitecore.CymeVex.DataAccess.Common
     {
         #region FenrarixClient
 
-        public static class FenrarixClient
+        public static class KomfoClient
         {
             public static readonly ID Name = ID.Parse("{C2744394-5A7B-4D99-99CC-08D23B2C121B}");
             public static readonly ID EncryptedApplicationId = ID.Parse("{CF2EE686-254C-4125-BBDE-209E4D3DF2A6}");
@@ -62,7 +62,7 @@ namespace Sitecore.CymeVex.DataAccess.Common
             public static readonly ID ApproximateSize = ID.Parse("{18D36A63-6CA6-4D25-ADED-788DD31BC16D}");
             public static readonly ID InvalidEntries = ID.Parse("{8DECC504-972D-4782-AB5D-888A24432024}");
             public static readonly ID TotalEntries = ID.Parse("{D294FACC-6332-4905-AF3E-4F7C54706778}");
-            public static readonly ID FenrarixStatusCode = ID.Parse("{BBF8C6E6-9DBB-4421-A555-20BA16F54153}");
+            public static readonly ID KomfoStatusCode = ID.Parse("{BBF8C6E6-9DBB-4421-A555-20BA16F54153}");
             public static readonly ID NumberOfFailures = ID.Parse("{7D6E08F4-3B8C-4427-918D-A035B0EC334D}");
         }
 

@@ -7,7 +7,6 @@ namespace Sitecore.CymeVex.DataAccess.SqlServer.Scaling
     using Sitecore.CymeVex.DataAccess.SqlServer.StoredProcedures;
     using Sitecore.CymeVex.Infrastructure;
     using Sitecore.CymeVex.Infrastructure.Configuration.Model;
-    using Sitecore.CymeVex.Infrastructure.Diagnostics;
     using Sitecore.CymeVex.Infrastructure.Scalability;
 
     public class CustomAudiencePartitionResolver : ICustomAudiencePartitionResolver

@@ -3,7 +3,7 @@ namespace Sitecore.CymeVex.Infrastructure.Logging
     public enum LogLevel
     {
         Info,
-        Warn,    
+        Warning,    
         Error,
         Fatal,
         Debug,

@@ -176,7 +176,7 @@ namespace Sitecore.CymeVex.Infrastructure.Logging
                 catch (Exception ex)
                 {
                     LogMessage("The passed string could not be formatted as JSON. It will be logged unchanged.",
-                               LogLevel.Warn, this, ex);
+                               LogLevel.Warning, this, ex);
                 }
 
                 return parsedJson == null ? entity : parsedJson.ToString();
@@ -221,7 +221,7 @@ namespace Sitecore.CymeVex.Infrastructure.Logging
                 catch (Exception ex)
                 {
                     LogMessage("The passed string could not be formatted as XML. It will be logged unchanged.",
-                               LogLevel.Warn, this, ex);
+                               LogLevel.Warning, this, ex);
                 }
 
                 return parsedXml == null ? entity : parsedXml.ToString();

@@ -24,7 +24,7 @@ namespace Sitecore.CymeVex.Infrastructure.Logging
                 case LogLevel.Trace:
                     Log.Info(string.Format("[TRACE] {0}", message), owner);
                     break;
-                case LogLevel.Warn:
+                case LogLevel.Warning:
                     Log.Warn(message, exception, owner);
                     break;
                 case LogLevel.Error:

@@ -13,7 +13,7 @@ namespace Sitecore.CymeVex.Infrastructure.Scalability
         {
             if (string.IsNullOrEmpty(InstanceNameToRunSchedulingAgents))
             {
-                Sitecore.CymeVex.Infrastructure.ExecutingContext.Current.Log.LogMessage("The instance name to run scheduling agents is not defined.", Logging.LogLevel.Warn, this);
+                Sitecore.CymeVex.Infrastructure.ExecutingContext.Current.Log.LogMessage("The instance name to run scheduling agents is not defined.", Logging.LogLevel.Warning, this);
                 return false;
             }
 

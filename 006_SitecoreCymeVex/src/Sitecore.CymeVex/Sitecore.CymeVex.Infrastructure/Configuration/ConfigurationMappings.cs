@@ -8,6 +8,7 @@ using Sitecore.CymeVex.Domain;
 using Sitecore.CymeVex.Domain.Repositories;
 using Sitecore.CymeVex.Infrastructure.Scalability;
 using Sitecore.CymeVex.Infrastructure.Security.Cryptography;
+using Sitecore.Social.Connector.Providers;
 
 namespace Sitecore.CymeVex.Infrastructure.Configuration
 {
@@ -29,7 +30,8 @@ namespace Sitecore.CymeVex.Infrastructure.Configuration
 
 				{typeof(IKomfoSessions), "cymeVex/managers/komfoSessions"},
 				{typeof(IKomfoProvider), "cymeVex/managers/komfoProvider"},
-			    {typeof(IConfigurationProvider), "cymeVex/managers/komfoSharpConfigurationProvider"}
+			    {typeof(IConfigurationProvider), "cymeVex/managers/komfoSharpConfigurationProvider"},
+			    {typeof(ISocialProfileIdentityDataProvider), "cymeVex/managers/socialProfileIdentityDataProvider"}
 			});
 	}
 }

@@ -17,7 +17,6 @@ namespace Sitecore.CymeVex.Pipelines.SynchronizeCustomAudience.Processors
     using KomfoSharp.Sessions.Fluent;
 
     using Sitecore.Diagnostics;
-    using Sitecore.CymeVex.Common;
     using Sitecore.CymeVex.Domain;
     using Sitecore.CymeVex.Domain.Model;
     using Sitecore.CymeVex.Domain.Repositories;
@@ -90,24 +89,24 @@ namespace Sitecore.CymeVex.Pipelines.SynchronizeCustomAudience.Processors
 
             if (args.CustomAudience.FieldsToBeMatched.HasFlag(CustomAudienceSyncFields.Email))
             {
-                this.SendBatches(args.CustomAudience, gateway, CustomAudienceBatchSchema.EmailHash);
+                this.SendBatches(args.CustomAudience, gateway, CustomAudienceBatchSchema.Emails);
             }
 
             if (args.CustomAudience.FieldsToBeMatched.HasFlag(CustomAudienceSyncFields.PhoneNumber))
             {
-                this.SendBatches(args.CustomAudience, gateway, CustomAudienceBatchSchema.PhoneNumberHash);
+                this.SendBatches(args.CustomAudience, gateway, CustomAudienceBatchSchema.PhoneNumbers);
             }
 
-            if (args.CustomAudience.FieldsToBeMatched.HasFlag(CustomAudienceSyncFields.FacebookUserId))
+            if (args.CustomAudience.FieldsToBeMatched.HasFlag(CustomAudienceSyncFields.FacebookUid))
             {
-                this.SendBatches(args.CustomAudience, gateway, CustomAudienceBatchSchema.FacebookUserId);
+                this.SendBatches(args.CustomAudience, gateway, CustomAudienceBatchSchema.FacebookUids);
             }
         }
 
         protected void SendBatches(CustomAudience customAudience, IKomfoGateway komfoGateway, CustomAudienceBatchSchema batchSchema)
         {
-            this.SendBatches(customAudience, komfoGateway, batchSchema, CustomAudienceBatchType.Remove);
-            this.SendBatches(customAudience, komfoGateway, batchSchema, CustomAudienceBatchType.Add);
+            this.SendBatches(customAudience, komfoGateway, batchSchema, CustomAudienceBatchType.DeltaMinus);
+            this.SendBatches(customAudience, komfoGateway, batchSchema, CustomAudienceBatchType.DeltaPlus);
         }
 
         protected void SendBatches(CustomAudience customAudience, IKomfoGateway komfoGateway, CustomAudienceBatchSchema batchSchema, CustomAudienceBatchType batchType)
@@ -179,9 +178,9 @@ namespace Sitecore.CymeVex.Pipelines.SynchronizeCustomAudience.Processors
         {
             switch (batchType)
             {
-                case CustomAudienceBatchType.Add:
+                case CustomAudienceBatchType.DeltaPlus:
                     return await this.ExecuteAddUsersToCustomAudienceRequestAsync(komfoSession, batchSchema, externalCustomAudienceId, batchEntries);
-                case CustomAudienceBatchType.Remove:
+                case CustomAudienceBatchType.DeltaMinus:
                     return await this.ExecuteRemoveUsersFromCustomAudienceRequestAsync(komfoSession, batchSchema, externalCustomAudienceId, batchEntries);
                 default:
                     throw new NotSupportedException(
@@ -256,11 +255,11 @@ namespace Sitecore.CymeVex.Pipelines.SynchronizeCustomAudience.Processors
             IList<CustomAudienceEntryData> batchEntriesList = batchEntries as IList<CustomAudienceEntryData> ?? batchEntries.ToList();
             switch (batchSchema)
             {
-                case CustomAudienceBatchSchema.EmailHash:
+                case CustomAudienceBatchSchema.Emails:
                     return builder.Emails(batchEntriesList.Select(batchEntry => batchEntry.EmailHash)).WithHashing(true);
-                case CustomAudienceBatchSchema.PhoneNumberHash:
+                case CustomAudienceBatchSchema.PhoneNumbers:
                     return builder.PhoneNumbers(batchEntriesList.Select(batchEntry => batchEntry.PhoneNumberHash)).WithHashing(true);
-                case CustomAudienceBatchSchema.FacebookUserId:
+                case CustomAudienceBatchSchema.FacebookUids:
                     return builder.FacebookIds(batchEntriesList.Select(batchEntry => batchEntry.FacebookUid)).FacebookApplicationsIds(batchEntriesList.Select(batchEntry => batchEntry.FacebookAppId).Distinct());
                 default:
                     throw new NotSupportedException(

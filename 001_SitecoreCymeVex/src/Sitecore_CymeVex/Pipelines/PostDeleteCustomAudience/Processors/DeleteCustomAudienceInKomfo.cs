@@ -78,7 +78,7 @@ namespace Sitecore.CymeVex.Pipelines.PostDeleteCustomAudience.Processors
                             }
                             catch (KomfoProviderException ex)
                             {
-                                if (ex.KomfoStatusCode == KomfoSharp.Model.KomfoStatusCode.RowNotFound)
+                                if (ex.KomfoStatusCode == KomfoSharp.Provider.KomfoStatusCode.RowNotFound)
                                     return null;
                                 else
                                     throw;

@@ -29,7 +29,7 @@ namespace Sitecore.CymeVex.Client.Common
 
             switch (postingStatus.PostingState)
             {
-                case CustomAudiencePostingState.CreatePending:
+                case CustomAudiencePostingState.CreationRequested:
                     switch (postingStatus.PostingProgress)
                     {
                         case CustomAudiencePostingProgress.Pending:
@@ -42,7 +42,7 @@ namespace Sitecore.CymeVex.Client.Common
                             return this.Translate.Text("Unknown");
                     }
 
-                case CustomAudiencePostingState.DeletePending:
+                case CustomAudiencePostingState.DeletionRequested:
                     switch (postingStatus.PostingProgress)
                     {
                         case CustomAudiencePostingProgress.Pending:
@@ -55,7 +55,7 @@ namespace Sitecore.CymeVex.Client.Common
                             return this.Translate.Text("Unknown");
                     }
 
-                case CustomAudiencePostingState.Created:
+                case CustomAudiencePostingState.Posted:
                     return this.Translate.Text("Posted");
 
                 default:

@@ -16,8 +16,8 @@ namespace Sitecore.CymeVex.Pipelines.CreateCustomAudience.Processors
     {
       CustomAudienceManager.UpdatePostingStatus(new CustomAudiencePostingStatus(args.CustomAudience.Id)
       {
-        PostingState = CustomAudiencePostingState.Running,
-        PostingProgress = CustomAudiencePostingProgress.CreationPending
+        PostingState = CustomAudiencePostingState.CreationRequested,
+        PostingProgress = CustomAudiencePostingProgress.Pending
       });
     }
   }

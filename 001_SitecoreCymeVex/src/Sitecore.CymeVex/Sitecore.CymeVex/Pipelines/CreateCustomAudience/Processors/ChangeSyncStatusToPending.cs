@@ -17,7 +17,7 @@ namespace Sitecore.CymeVex.Pipelines.CreateCustomAudience.Processors
       CustomAudienceManager.UpdateSyncStatus(new CustomAudienceSyncStatus(args.CustomAudience.Id)
       {
         SyncProgress = CustomAudienceSyncProgress.Pending,
-        SyncSchedule = CustomAudienceSyncSchedule.One
+        SyncSchedule = CustomAudienceSyncSchedule.Active
       });
     }
   }

@@ -8,20 +8,20 @@ namespace Sitecore.CymeVex.Extensions
 
         public static bool IsCreationFailed(this CustomAudiencePostingStatus postingStatus)
         {
-            return postingStatus.PostingState == CustomAudiencePostingState.CREATION &&
-                   postingStatus.PostingProgress == CustomAudiencePostingProgress.FAILED;
+            return postingStatus.PostingState == CustomAudiencePostingState.CreationRequested &&
+                   postingStatus.PostingProgress == CustomAudiencePostingProgress.Failed;
         }
 
         public static bool IsPostedSucceeded(this CustomAudiencePostingStatus postingStatus)
         {
-            return postingStatus.PostingState == CustomAudiencePostingState.POSTED &&
-                   postingStatus.PostingProgress == CustomAudiencePostingProgress.DONE;
+            return postingStatus.PostingState == CustomAudiencePostingState.Posted &&
+                   postingStatus.PostingProgress == CustomAudiencePostingProgress.Succeeded;
         }
 
         public static bool IsDeletionFailed(this CustomAudiencePostingStatus postingStatus)
         {
-            return postingStatus.PostingState == CustomAudiencePostingState.DELETION &&
-                   postingStatus.PostingProgress == CustomAudiencePostingProgress.FAILED;
+            return postingStatus.PostingState == CustomAudiencePostingState.DeletionRequested &&
+                   postingStatus.PostingProgress == CustomAudiencePostingProgress.Failed;
         }
 
         public static bool IsDeletionFailed(this CustomAudiencePostingStatus postingStatus,
@@ -33,8 +33,8 @@ namespace Sitecore.CymeVex.Extensions
 
         public static bool IsDeletionPending(this CustomAudiencePostingStatus postingStatus)
         {
-            return postingStatus.PostingState == CustomAudiencePostingState.DELETION &&
-                   postingStatus.PostingProgress == CustomAudiencePostingProgress.PENDING;
+            return postingStatus.PostingState == CustomAudiencePostingState.DeletionRequested &&
+                   postingStatus.PostingProgress == CustomAudiencePostingProgress.Pending;
         }
         #endregion
     }

@@ -11,7 +11,7 @@ namespace Sitecore.CymeVex.Extensions
         public static bool IsSynchronizedSucceeded(this CustomAudienceSyncStatus syncStatus)
         {
             return syncStatus.SyncState == CustomAudienceSync.States.Synchronized() &&
-                   syncStatus.SyncProgress == CustomAudienceSyncProgress.Done;
+                   syncStatus.SyncProgress == CustomAudienceSyncProgress.Succeeded;
         }
 
         public static bool IsPending(this CustomAudienceSyncStatus syncStatus)

@@ -75,7 +75,7 @@ namespace Sitecore.CymeVex.Pipelines.SynchronizeCustomAudience.Processors
                         CultureInfo.InvariantCulture, 
                         "Cannot batch the custom audience {0}: no entries are found.",
                         args.CustomAudience.Id),
-                    LogLevel.Information,
+                    LogLevel.Info,
                     this);
 
                 return;
@@ -86,7 +86,7 @@ namespace Sitecore.CymeVex.Pipelines.SynchronizeCustomAudience.Processors
                 CustomAudienceSyncCancelRequests.ThrowIfAdded(args.CustomAudience.Id);
                 CustomAudienceBatchRepository.BatchEntries(
                     args.CustomAudience.Id,
-                    CustomAudienceBatchSchema.EmailHash, 
+                    CustomAudienceBatchSchema.Emails, 
                     BatchSize);
             }
 
@@ -95,7 +95,7 @@ namespace Sitecore.CymeVex.Pipelines.SynchronizeCustomAudience.Processors
                 CustomAudienceSyncCancelRequests.ThrowIfAdded(args.CustomAudience.Id);
                 CustomAudienceBatchRepository.BatchEntries(
                     args.CustomAudience.Id,
-                    CustomAudienceBatchSchema.PhoneNumberHash,
+                    CustomAudienceBatchSchema.PhoneNumbers,
                     BatchSize);
             }
 
@@ -104,7 +104,7 @@ namespace Sitecore.CymeVex.Pipelines.SynchronizeCustomAudience.Processors
                 CustomAudienceSyncCancelRequests.ThrowIfAdded(args.CustomAudience.Id);
                 CustomAudienceBatchRepository.BatchEntries(
                     args.CustomAudience.Id,
-                    CustomAudienceBatchSchema.FacebookUid,
+                    CustomAudienceBatchSchema.FacebookUids,
                     BatchSize);
             }
         }

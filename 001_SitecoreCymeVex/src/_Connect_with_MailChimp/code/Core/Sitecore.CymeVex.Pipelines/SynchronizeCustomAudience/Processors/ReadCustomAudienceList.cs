@@ -1,7 +1,8 @@
 using System;
 using System.Globalization;
 using System.Linq;
-using Ninject;
+using Sitecore.CymeVex.Infrastructure;
+using Sitecore.CymeVex.Infrastructure.Extensions;
 using Sitecore.Analytics.Data;
 using Sitecore.Analytics.Model.Entities;
 using Sitecore.Analytics.Tracking;

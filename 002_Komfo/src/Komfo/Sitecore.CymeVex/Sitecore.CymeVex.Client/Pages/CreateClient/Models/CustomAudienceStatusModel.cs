@@ -1,7 +1,5 @@
 namespace Sitecore.CymeVex.Client.Pages.CustomAudience.Models
 {
-  using global::KomfoSharp.Customers.Models;
-  using global::KomfoSharp.Common.Models;
   using System;
 
   [Serializable]

@@ -1,6 +1,5 @@
 namespace Sitecore.CymeVex.Client.Pages.CustomAudience.Models
 {
-  using global::KomfoSharp.Customers.Models;
   using System;
 
   [Serializable]

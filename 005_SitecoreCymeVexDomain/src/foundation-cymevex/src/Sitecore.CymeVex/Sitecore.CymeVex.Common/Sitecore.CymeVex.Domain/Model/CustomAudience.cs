@@ -60,7 +60,7 @@ namespace Sitecore.CymeVex.Domain.Model
     /// <value>
     /// The fenrarix client identifier.
     /// </value>
-    public Guid FenrarixClientId { get; set; }
+    public Guid KomfoClientId { get; set; }
 
     /// <summary>
     /// Gets or sets the contact list identifier.

@@ -11,11 +11,11 @@ namespace Sitecore.CymeVex.Domain.Model
     /// <summary>
     /// The add
     /// </summary>
-    EntriesToAdd = 1,
+    DeltaPlus = 1,
 
     /// <summary>
     /// The remove
     /// </summary>
-    EntriesToRemove = 2
+    DeltaMinus = 2
   }
 }

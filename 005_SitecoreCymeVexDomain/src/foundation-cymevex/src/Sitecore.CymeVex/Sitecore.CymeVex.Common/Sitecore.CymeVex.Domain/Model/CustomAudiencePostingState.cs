@@ -11,7 +11,7 @@ namespace Sitecore.CymeVex.Domain.Model
     /// <summary>
     /// The unknown
     /// </summary>
-    Unknown = 0,
+    None = 0,
 
     /// <summary>
     /// The creation requested
@@ -42,8 +42,8 @@ namespace Sitecore.CymeVex.Domain.Model
     public CustomAudiencePostingStatus(Guid customAudienceId)
     {
       CustomAudienceId = customAudienceId;
-      PostingState = CustomAudiencePostingState.Unknown;
-      PostingProgress = CustomAudiencePostingProgress.Empty;
+      PostingState = CustomAudiencePostingState.None;
+      PostingProgress = CustomAudiencePostingProgress.None;
     }
 
     #region Properties
@@ -105,7 +105,7 @@ namespace Sitecore.CymeVex.Domain.Model
     /// <value>
     /// The fenrarix's status code.
     /// </value>
-    public int? FenrarixStatusCode { get; set; }
+    public int? KomfoStatusCode { get; set; }
 
     #endregion
 

@@ -11,7 +11,7 @@ namespace Sitecore.CymeVex.Domain.Model
     /// <summary>
     /// The empty
     /// </summary>
-    Empty = 0,
+    None = 0,
 
     /// <summary>
     /// The pending

@@ -11,7 +11,7 @@ namespace Sitecore.CymeVex.Domain.Model
     /// <summary>
     /// The unknown
     /// </summary>
-    Unknown = 0,
+    None = 0,
 
     /// <summary>
     /// The active

@@ -16,8 +16,8 @@ namespace Sitecore.CymeVex.Domain.Model
     {
       CustomAudienceId = customAudienceId;
       SyncState = CustomAudienceSync.States.Empty();
-      SyncProgress = CustomAudienceSyncProgress.Empty;
-      SyncSchedule = CustomAudienceSyncSchedule.Unknown;
+      SyncProgress = CustomAudienceSyncProgress.None;
+      SyncSchedule = CustomAudienceSyncSchedule.None;
       NumberOfFailures = 0;
     }
 
@@ -120,7 +120,7 @@ namespace Sitecore.CymeVex.Domain.Model
     /// <value>
     /// The fenrarix's status code.
     /// </value>
-    public int? FenrarixStatusCode { get; set; }
+    public int? KomfoStatusCode { get; set; }
 
     /// <summary>
     /// Gets or sets the number of failures.

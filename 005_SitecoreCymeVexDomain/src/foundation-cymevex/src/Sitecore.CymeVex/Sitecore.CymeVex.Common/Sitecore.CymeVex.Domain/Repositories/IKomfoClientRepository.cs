@@ -7,7 +7,7 @@ namespace Sitecore.CymeVex.Domain.Repositories
   /// <summary>
   ///   Defines Fenrarix client repository.
   /// </summary>
-  public interface IFenrarixClientRepository
+  public interface IKomfoClientRepository
   {
     /// <summary>
     /// Gets the fenrarix clients.
@@ -15,7 +15,7 @@ namespace Sitecore.CymeVex.Domain.Repositories
     /// <returns>
     /// The collection of Fenrarix clients.
     /// </returns>
-    IEnumerable<FenrarixClient> GetFenrarixClients();
+    IEnumerable<KomfoClient> GetKomfoClients();
 
     /// <summary>
     /// Gets the fenrarix client.
@@ -24,7 +24,7 @@ namespace Sitecore.CymeVex.Domain.Repositories
     /// <returns>
     /// The Fenrarix client.
     /// </returns>
-    FenrarixClient GetFenrarixClient(Guid fenrarixClientId);
+    KomfoClient GetKomfoClient(Guid fenrarixClientId);
 
     /// <summary>
     /// Gets the fenrarix client.
@@ -33,18 +33,18 @@ namespace Sitecore.CymeVex.Domain.Repositories
     /// <returns>
     /// The Fenrarix client.
     /// </returns>
-    FenrarixClient GetFenrarixClient(string fenrarixClientName);
+    KomfoClient GetKomfoClient(string fenrarixClientName);
 
     /// <summary>
     /// Creates the fenrarix client.
     /// </summary>
     /// <param name="fenrarixClient">The fenrarix client.</param>
-    void CreateFenrarixClient(FenrarixClient fenrarixClient);
+    void CreateKomfoClient(KomfoClient fenrarixClient);
 
     /// <summary>
     /// Updates the fenrarix client.
     /// </summary>
     /// <param name="fenrarixClient">The fenrarix client.</param>
-    void UpdateFenrarixClient(FenrarixClient fenrarixClient);
+    void UpdateKomfoClient(KomfoClient fenrarixClient);
   }
 }

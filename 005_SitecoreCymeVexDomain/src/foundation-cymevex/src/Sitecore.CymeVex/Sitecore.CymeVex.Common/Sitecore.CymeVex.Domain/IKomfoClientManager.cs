@@ -8,7 +8,7 @@ namespace Sitecore.CymeVex.Domain
   /// <summary>
   ///   Defines methods for getting Fenrarix client.
   /// </summary>
-  public interface IFenrarixClientManager
+  public interface IKomfoClientManager
   {
     /// <summary>
     /// Gets the fenrarix clients.
@@ -16,7 +16,7 @@ namespace Sitecore.CymeVex.Domain
     /// <returns>
     /// The collection of Fenrarix clients.
     /// </returns>
-    IEnumerable<FenrarixClient> GetFenrarixClients();
+    IEnumerable<KomfoClient> GetKomfoClients();
 
     /// <summary>
     /// Gets the fenrarix client.
@@ -25,7 +25,7 @@ namespace Sitecore.CymeVex.Domain
     /// <returns>
     /// The Fenrarix client.
     /// </returns>
-    FenrarixClient GetFenrarixClient(Guid fenrarixClientId);
+    KomfoClient GetKomfoClient(Guid fenrarixClientId);
 
     /// <summary>
     /// Gets the fenrarix client.
@@ -34,13 +34,13 @@ namespace Sitecore.CymeVex.Domain
     /// <returns>
     /// The Fenrarix client.
     /// </returns>
-    FenrarixClient GetFenrarixClient(string fenrarixClientName);
+    KomfoClient GetKomfoClient(string fenrarixClientName);
 
     /// <summary>
     /// Creates the fenrarix client.
     /// </summary>
     /// <param name="fenrarixClient">The fenrarix client.</param>
-    void CreateFenrarixClient(FenrarixClient fenrarixClient);
+    void CreateKomfoClient(KomfoClient fenrarixClient);
 
     /// <summary>
     /// Creates the fenrarix client.
@@ -51,12 +51,12 @@ namespace Sitecore.CymeVex.Domain
     /// <returns>
     /// The instance of Fenrarix client.
     /// </returns>
-    Task<FenrarixClient> CreateFenrarixClientAsync(string fenrarixClientName, ApplicationCredentials applicationCredentials, bool disableSecurityCheck = true);
+    Task<KomfoClient> CreateKomfoClientAsync(string fenrarixClientName, ApplicationCredentials applicationCredentials, bool disableSecurityCheck = true);
 
     /// <summary>
     /// Updates the fenrarix client.
     /// </summary>
     /// <param name="fenrarixClient">The fenrarix client.</param>
-    void UpdateFenrarixClient(FenrarixClient fenrarixClient);
+    void UpdateKomfoClient(KomfoClient fenrarixClient);
   }
 }

@@ -6,12 +6,12 @@ namespace Sitecore.CymeVex.Domain.Model
   ///   Stores basic information about Fenrarix client.
   /// </summary>
   [Serializable]
-  public class FenrarixClient
+  public class KomfoClient
   {
     /// <summary>
     /// Initializes a new instance of the <see cref="FenrarixClient"/> class.
     /// </summary>
-    public FenrarixClient()
+    public KomfoClient()
     {
       ApplicationCredentials = new ApplicationCredentials();
       AccountCredentials = new AccountCredentials();
@@ -23,7 +23,7 @@ namespace Sitecore.CymeVex.Domain.Model
     /// <param name="name">The name.</param>
     /// <param name="applicationCredentials">The application credentials.</param>
     /// <param name="accountCredentials">The account credentials.</param>
-    public FenrarixClient(string name, ApplicationCredentials applicationCredentials, AccountCredentials accountCredentials)
+    public KomfoClient(string name, ApplicationCredentials applicationCredentials, AccountCredentials accountCredentials)
     {
       Name = name;
       ApplicationCredentials = applicationCredentials;
@@ -76,6 +76,6 @@ namespace Sitecore.CymeVex.Domain.Model
     /// <summary>
     /// The empty
     /// </summary>
-    public static readonly FenrarixClient Empty = new FenrarixClient();
+    public static readonly KomfoClient Empty = new KomfoClient();
   }
 }

@@ -1,0 +1,7 @@
+namespace Sitecore.CymeVex.Pipelines.SynchronizeCustomAudience
+{
+    public interface ICustomAudienceSynchronizeProcessor
+    {
+        void Process(SynchronizeCustomAudiencePipelineArgs args);
+    }
+}
