@@ -14,9 +14,12 @@ namespace Sitecore.CymeVex.Client.Dialogs.CreateClientWizard.Controllers
     using Sitecore.CymeVex.Client.Filters;
     using Sitecore.CymeVex.Client.Model;
     using Sitecore.CymeVex.Domain;
+    using Sitecore.CymeVex.Domain.Model;
     using Sitecore.CymeVex.Infrastructure;
+    using Sitecore.CymeVex.Infrastructure.Configuration.Model;
     using Sitecore.CymeVex.Infrastructure.Extensions;
     using Sitecore.CymeVex.Infrastructure.Security.Cryptography;
+    using Sitecore.SecurityModel;
     using Sitecore.Web.Http.Filters;
 
     [SitecoreAuthorize(AdminsOnly = true)]
@@ -65,6 +68,29 @@ namespace Sitecore.CymeVex.Client.Dialogs.CreateClientWizard.Controllers
                     ExpiresIn = accessTokenResponse.Data.ExpiresIn
                 };
             }            
+        }
+
+        [HttpPost]
+        [ApplyShellContext]
+        public DataResponse<Guid> Index([FromBody] ClientModel client)
+        {
+            if (!this.ModelState.IsValid)
+            {
+                var errorResponse = this.Request.CreateErrorResponse(HttpStatusCode.BadRequest, this.ModelState);
+                throw new HttpResponseException(errorResponse);
+            }
+
+            var callsPerMinute = client.CallsPerMinute > 0 ? client.CallsPerMinute : ExecutingContext.Current.Configuration.Get<SettingsConfiguration>().KomfoApiDefaultNumberOfCallsPerMinute;
+            var komfoClient = new KomfoClient(
+                client.Name,
+                new ApplicationCredentials(client.ApplicationCredentials.ApplicationId, client.ApplicationCredentials.ApplicationSecret, new ApiThrottling(callsPerMinute)),
+                new Domain.Model.AccountCredentials(this.CryptoService.ConvertFromBase64StringAndDecrypt(client.AccountCredentials.EncryptedAccessToken), client.AccountCredentials.ExpiresIn, DateTime.UtcNow));
+            using (new SecurityDisabler())
+            {
+                this.KomfoClientManager.CreateKomfoClient(komfoClient);
+            }
+
+            return komfoClient.Id;
         }
 
         [HttpGet]
