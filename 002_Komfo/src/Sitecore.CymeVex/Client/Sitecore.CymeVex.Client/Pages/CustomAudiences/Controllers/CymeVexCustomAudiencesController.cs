@@ -6,6 +6,7 @@ namespace Sitecore.CymeVex.Client.Pages.CustomAudiences.Controllers
     using System.Linq;
     using System.Web.Http;
 
+    using Sitecore.Abstractions;
     using Sitecore.Data;
     using Sitecore.ExperienceAnalytics.Client;
     using Sitecore.Globalization;
