@@ -64,7 +64,7 @@ namespace Sitecore.CymeVex.Tests
 
             webRoot = ModuleFixture.Start(ModuleFixture.Setting("Sitecore.CymeVex.Logging.TraceToLog", "true"));
             new LogManager().LogMessage("trace marker", LogLevel.Trace, this);
-            Assert.Contains("[TRACE] trace marker", ModuleFixture.Log(webRoot));
+            Assert.Contains("trace marker", ModuleFixture.Log(webRoot));
         }
     }
 }

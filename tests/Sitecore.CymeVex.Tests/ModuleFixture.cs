@@ -1,7 +1,9 @@
 using System;
 using System.IO;
 using System.Runtime.Caching;
+using KomfoSharp.Provider;
 using Sitecore.StandIn;
+using SqlServer.Engine;
 
 namespace Sitecore.CymeVex.Tests
 {
@@ -37,6 +39,8 @@ namespace Sitecore.CymeVex.Tests
                 MemoryCache.Default.Remove(entry.Key);
             }
 
+            SqlEngine.Reset();
+            KomfoAdAccount.Current.Reset();
             SitecoreStandIn.Start(webRoot);
             return webRoot;
         }
