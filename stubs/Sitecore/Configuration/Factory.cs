@@ -51,6 +51,9 @@ namespace Sitecore.Configuration
                 ?? throw new InvalidOperationException("No <sitecore> element in " + doc.BaseURI);
         }
 
+        // Elements of a list are appended; any other element patches its namesake (same tag and name attribute).
+        private static readonly string[] ListElements = { "processor", "handler", "hook", "agent" };
+
         private static void Merge(XmlElement target, XmlElement source)
         {
             foreach (XmlAttribute a in source.Attributes)
@@ -66,8 +69,8 @@ namespace Sitecore.Configuration
 
             foreach (var child in elements)
             {
-                var match = child.HasAttribute("type") ? null : target.ChildNodes.OfType<XmlElement>()
-                    .FirstOrDefault(e => e.LocalName == child.LocalName && !e.HasAttribute("type") && e.GetAttribute("name") == child.GetAttribute("name"));
+                var match = ListElements.Contains(child.LocalName) ? null : target.ChildNodes.OfType<XmlElement>()
+                    .FirstOrDefault(e => e.LocalName == child.LocalName && e.GetAttribute("name") == child.GetAttribute("name"));
                 if (match != null)
                 {
                     Merge(match, child);
