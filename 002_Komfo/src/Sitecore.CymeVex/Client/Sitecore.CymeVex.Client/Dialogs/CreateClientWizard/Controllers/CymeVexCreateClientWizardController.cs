@@ -16,7 +16,6 @@ namespace Sitecore.CymeVex.Client.Dialogs.CreateClientWizard.Controllers
     using Sitecore.CymeVex.Domain;
     using Sitecore.CymeVex.Domain.Model;
     using Sitecore.CymeVex.Infrastructure;
-    using Sitecore.CymeVex.Infrastructure.Configuration.Model;
     using Sitecore.CymeVex.Infrastructure.Extensions;
     using Sitecore.CymeVex.Infrastructure.Security.Cryptography;
     using Sitecore.SecurityModel;
@@ -80,10 +79,9 @@ namespace Sitecore.CymeVex.Client.Dialogs.CreateClientWizard.Controllers
                 throw new HttpResponseException(errorResponse);
             }
 
-            var callsPerMinute = client.CallsPerMinute > 0 ? client.CallsPerMinute : ExecutingContext.Current.Configuration.Get<SettingsConfiguration>().KomfoApiDefaultNumberOfCallsPerMinute;
             var komfoClient = new KomfoClient(
                 client.Name,
-                new ApplicationCredentials(client.ApplicationCredentials.ApplicationId, client.ApplicationCredentials.ApplicationSecret, new ApiThrottling(callsPerMinute)),
+                new ApplicationCredentials(client.ApplicationCredentials.ApplicationId, client.ApplicationCredentials.ApplicationSecret, new ApiThrottling(client.CallsPerMinute)),
                 new Domain.Model.AccountCredentials(this.CryptoService.ConvertFromBase64StringAndDecrypt(client.AccountCredentials.EncryptedAccessToken), client.AccountCredentials.ExpiresIn, DateTime.UtcNow));
             using (new SecurityDisabler())
             {
