@@ -160,7 +160,7 @@ namespace Sitecore.CymeVex.Tests
             sync.SyncProgress = CustomAudienceSyncProgress.InProgress;
             manager.UpdateSyncStatus(sync);
             manager.CancelCustomAudienceSync(audience.Id);
-            Assert.True(CancelRequests.Exists(audience.Id));
+            Scenario.WaitFor(() => CancelRequests.Exists(audience.Id));
         }
 
         [Fact]
