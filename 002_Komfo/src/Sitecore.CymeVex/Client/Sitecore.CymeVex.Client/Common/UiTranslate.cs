@@ -7,7 +7,6 @@ namespace Sitecore.CymeVex.Client.Common
     using Sitecore.Globalization;
     using Sitecore.CymeVex.Domain.Model;
     using Sitecore.CymeVex.Infrastructure.Security.Cryptography;
-    using Sitecore.Links;
     using Sitecore.ListManagement.ContentSearch.Model;
     using Sitecore.Marketing.Definitions.Campaigns;
 
