@@ -131,8 +131,9 @@ namespace Sitecore.CymeVex.Tests
             var list = this.Json(this.host.Send(Editor, HttpMethod.Get, Api + "customaudiences?search=web&pageNumber=0"));
             Assert.Equal(id, (string)Assert.Single(list["data"])["itemId"], StringComparer.OrdinalIgnoreCase);
 
-            Assert.Contains("Web readers", this.Json(this.host.Send(Editor, HttpMethod.Get, Api + "customaudience/" + id)).ToString());
-            Assert.Contains("Newsletter subscribers", this.Json(this.host.Send(Editor, HttpMethod.Get, Api + "customaudience/" + id)).ToString());
+            var summary = this.Json(this.host.Send(Editor, HttpMethod.Get, Api + "customaudience/" + id)).ToString();
+            Assert.Contains("Web readers", summary);
+            Assert.Contains("Newsletter subscribers", summary);
             this.Json(this.host.Send(Editor, HttpMethod.Get, Api + "customaudience/" + id + "/Status"));
             Assert.Equal(3, this.Json(this.host.Send(Editor, HttpMethod.Get, Api + "customaudience/UpdateFrequencyPeriods"))["data"].Count());
             Assert.Equal(2, this.Json(this.host.Send(Editor, HttpMethod.Get, Api + "customaudience/ValidationMessages"))["data"].Count());
