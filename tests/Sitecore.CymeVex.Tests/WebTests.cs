@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
@@ -7,6 +6,7 @@ using System.Net;
 using System.Net.Http;
 using System.Net.Sockets;
 using System.Text;
+using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -38,7 +38,7 @@ namespace Sitecore.CymeVex.Tests
 
         public string BaseAddress { get; private set; }
 
-        public HttpResponseMessage Send(string user, HttpMethod method, string path, IDictionary<string, string> form = null, bool antiForgery = true)
+        public HttpResponseMessage Send(string user, HttpMethod method, string path, object json = null, bool antiForgery = true)
         {
             using (var client = new HttpClient(new HttpClientHandler { UseCookies = false, AllowAutoRedirect = false }))
             {
@@ -56,7 +56,7 @@ namespace Sitecore.CymeVex.Tests
 
                 if (method != HttpMethod.Get && method != HttpMethod.Delete)
                 {
-                    request.Content = new FormUrlEncodedContent(form ?? new Dictionary<string, string>());
+                    request.Content = new StringContent(JsonConvert.SerializeObject(json ?? new object()), Encoding.UTF8, "application/json");
                 }
 
                 return client.SendAsync(request).Result;
@@ -89,22 +89,21 @@ namespace Sitecore.CymeVex.Tests
 
         private string CreateClient(string name)
         {
-            var token = this.Json(this.host.Send(Admin, HttpMethod.Post, Api + "createclient/AccountCredentials",
-                new Dictionary<string, string> { { "ApplicationId", "app-" + name }, { "ApplicationSecret", "secret" } }))["data"];
-            return (string)this.Json(this.host.Send(Admin, HttpMethod.Post, Api + "createclient", new Dictionary<string, string>
+            var credentials = new { ApplicationId = "app-" + name, ApplicationSecret = "secret" };
+            var token = this.Json(this.host.Send(Admin, HttpMethod.Post, Api + "createclient/AccountCredentials", credentials))["data"];
+            return (string)this.Json(this.host.Send(Admin, HttpMethod.Post, Api + "createclient", new
             {
-                { "Name", name }, { "CallsPerMinute", "30" }, { "ApplicationCredentials.ApplicationId", "app-" + name }, { "ApplicationCredentials.ApplicationSecret", "secret" },
-                { "AccountCredentials.EncryptedAccessToken", (string)token.Children<JProperty>().First(p => p.Name.Contains("EncryptedAccessToken")).Value }, { "AccountCredentials.ExpiresIn", "60.00:00:00" }
+                Name = name, CallsPerMinute = 30, ApplicationCredentials = credentials,
+                AccountCredentials = new { EncryptedAccessToken = (string)token["EncryptedAccessToken"], ExpiresIn = "60.00:00:00" }
             }))["data"];
         }
 
-        private HttpResponseMessage CreateAudience(string clientId, string name, string updateFrequency)
+        private HttpResponseMessage CreateAudience(string clientId, string name, int updateFrequency)
         {
-            return this.host.Send(Editor, HttpMethod.Post, Api + "customaudience", new Dictionary<string, string>
+            return this.host.Send(Editor, HttpMethod.Post, Api + "customaudience", new
             {
-                { "Name", name }, { "Description", "d" }, { "KomfoClientId", clientId }, { "ContactListId", Scenario.NewsletterList.ToString() },
-                { "CampaignId", Scenario.SpringSale.ToString() }, { "UpdateFrequencyEnabled", "true" }, { "UpdateFrequency", updateFrequency },
-                { "UpdateFrequencyPeriod", "60" }, { "FieldsToBeMatched", "7" }
+                Name = name, Description = "d", KomfoClientId = clientId, ContactListId = Scenario.NewsletterList, CampaignId = Scenario.SpringSale,
+                UpdateFrequencyEnabled = true, UpdateFrequency = updateFrequency, UpdateFrequencyPeriod = 60, FieldsToBeMatched = 7
             });
         }
 
@@ -124,16 +123,16 @@ namespace Sitecore.CymeVex.Tests
         public void EditorCreatesListsAndReadsCustomAudiences()
         {
             var clientId = this.CreateClient("Editors");
-            var invalid = this.Json(this.CreateAudience(clientId, "Too often", "0"), HttpStatusCode.BadRequest);
+            var invalid = this.Json(this.CreateAudience(clientId, "Too often", 0), HttpStatusCode.BadRequest);
             Assert.Contains("Minimum update frequency is 15 minutes", invalid.ToString());
 
-            var id = (string)this.Json(this.CreateAudience(clientId, "Web readers", "2"))["data"]["id"];
+            var id = (string)this.Json(this.CreateAudience(clientId, "Web readers", 2))["data"]["id"];
             var list = this.Json(this.host.Send(Editor, HttpMethod.Get, Api + "customaudiences?search=web&pageNumber=0"));
             Assert.Equal(id, (string)Assert.Single(list["data"])["itemId"], StringComparer.OrdinalIgnoreCase);
 
-            var summary = this.Json(this.host.Send(Editor, HttpMethod.Get, Api + "customaudience/" + id)).ToString();
-            Assert.Contains("Web readers", summary);
-            Assert.Contains("Newsletter subscribers", summary);
+            var summary = this.Json(this.host.Send(Editor, HttpMethod.Get, Api + "customaudience/" + id))["data"];
+            Assert.Equal("Web readers", (string)summary["CustomAudience"]["Name"]);
+            Assert.Equal("Newsletter subscribers", (string)summary["ContactList"]["Name"]);
             this.Json(this.host.Send(Editor, HttpMethod.Get, Api + "customaudience/" + id + "/Status"));
             Assert.Equal(3, this.Json(this.host.Send(Editor, HttpMethod.Get, Api + "customaudience/UpdateFrequencyPeriods"))["data"].Count());
             Assert.Equal(2, this.Json(this.host.Send(Editor, HttpMethod.Get, Api + "customaudience/ValidationMessages"))["data"].Count());
@@ -143,7 +142,7 @@ namespace Sitecore.CymeVex.Tests
         [Fact]
         public void ControlsOfAnUnpostedAudienceAreRefused()
         {
-            var id = (string)this.Json(this.CreateAudience(this.CreateClient("Controls"), "Unposted", "2"))["data"]["id"];
+            var id = (string)this.Json(this.CreateAudience(this.CreateClient("Controls"), "Unposted", 2))["data"]["id"];
             Assert.Equal(HttpStatusCode.Forbidden, this.host.Send(Editor, HttpMethod.Delete, Api + "customaudience/" + id).StatusCode);
             foreach (var action in new[] { "cancel/delete", "pause/sync", "resume/sync", "push/sync", "cancel/sync" })
             {
