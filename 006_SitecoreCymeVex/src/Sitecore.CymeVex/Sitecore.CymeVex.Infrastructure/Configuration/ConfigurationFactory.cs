@@ -19,12 +19,8 @@ namespace Sitecore.CymeVex.Infrastructure.Configuration
 
 		public T Get<T>() where T : ConfigurationData
 		{
-			T result;
-			if (this.ConfigurationCache.Exists<T>())
-			{
-				result = this.ConfigurationCache.Get<T>();
-			}
-			else
+			T result = this.ConfigurationCache.Exists<T>() ? this.ConfigurationCache.Get<T>() : null;
+			if (result == null)
 			{
 				result = this.GetConfigurationFromManager<T>();
 				if (result != null)

@@ -37,7 +37,7 @@ namespace Sitecore.CymeVex.Infrastructure.Logging
 					{
 						if (AttributeEntityFormatterMapper.entityFormatterTypesList == null)
 						{
-							AttributeEntityFormatterMapper.entityFormatterTypesList = new List<Type>();
+							var entityFormatterTypes = new List<Type>();
 
 							var loggingSettings = ExecutingContext.Current.Configuration.Get<LoggingConfiguration>();
                             if (!loggingSettings.IsEmpty)
@@ -49,11 +49,13 @@ namespace Sitecore.CymeVex.Infrastructure.Logging
 
 									if (assembly != null)
 									{
-										AttributeEntityFormatterMapper.entityFormatterTypesList.AddRange(
+										entityFormatterTypes.AddRange(
 											assembly.GetTypes().Where(x => typeof(IEntityFormatter).IsAssignableFrom(x)));
 									}
 								}
 							}
+
+							AttributeEntityFormatterMapper.entityFormatterTypesList = entityFormatterTypes;
 						}
 					}
 				}
@@ -75,7 +77,7 @@ namespace Sitecore.CymeVex.Infrastructure.Logging
 			var returnedType = this.EntityFormatterTypesCache.FirstOrDefault(x =>
 			{
 				var attribute = Attribute.GetCustomAttribute(x, typeof(FormatterForAttribute));
-				return attribute != null && type.IsAssignableFrom(((FormatterForAttribute)attribute).EntityType);
+				return attribute != null && ((FormatterForAttribute)attribute).EntityType.IsAssignableFrom(type);
 			});
 
 			if (returnedType != null)

@@ -29,14 +29,20 @@ namespace Sitecore.CymeVex.Infrastructure.Security.Cryptography
 
         public byte[] Encrypt(byte[] dataToEncrypt)
         {
-            return AesManaged.CreateEncryptor(CryptoKeys.Key, CryptoKeys.IV).TransformFinalBlock(dataToEncrypt, 0, dataToEncrypt.Length);
+            using (var encryptor = AesManaged.CreateEncryptor(CryptoKeys.Key, CryptoKeys.IV))
+            {
+                return encryptor.TransformFinalBlock(dataToEncrypt, 0, dataToEncrypt.Length);
+            }
         }
 
         public byte[] Decrypt(byte[] encryptedData)
         {
             try
             {
-                return AesManaged.CreateDecryptor(CryptoKeys.Key, CryptoKeys.IV).TransformFinalBlock(encryptedData, 0, encryptedData.Length);
+                using (var decryptor = AesManaged.CreateDecryptor(CryptoKeys.Key, CryptoKeys.IV))
+                {
+                    return decryptor.TransformFinalBlock(encryptedData, 0, encryptedData.Length);
+                }
             }
             catch (CryptographicException)
             {
@@ -46,7 +52,10 @@ namespace Sitecore.CymeVex.Infrastructure.Security.Cryptography
                 }
             }
 
-            return AesManaged.CreateDecryptor(ExpiredCryptoKeys.Key, ExpiredCryptoKeys.IV).TransformFinalBlock(encryptedData, 0, encryptedData.Length);
+            using (var decryptor = AesManaged.CreateDecryptor(ExpiredCryptoKeys.Key, ExpiredCryptoKeys.IV))
+            {
+                return decryptor.TransformFinalBlock(encryptedData, 0, encryptedData.Length);
+            }
         }
 
         public void Dispose()
