@@ -6,6 +6,7 @@ using System.Net;
 using System.Net.Http;
 using System.Net.Sockets;
 using System.Text;
+using System.Text.RegularExpressions;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Xunit;
@@ -56,7 +57,7 @@ namespace Sitecore.CymeVex.Tests
 
                 if (method != HttpMethod.Get && method != HttpMethod.Delete)
                 {
-                    request.Content = new StringContent(JsonConvert.SerializeObject(json ?? new object()), Encoding.UTF8, "application/json");
+                    request.Content = json as HttpContent ?? new StringContent(JsonConvert.SerializeObject(json ?? new object()), Encoding.UTF8, "application/json");
                 }
 
                 return client.SendAsync(request).Result;
@@ -156,11 +157,18 @@ namespace Sitecore.CymeVex.Tests
         {
             var page = this.host.Send(Admin, HttpMethod.Get, "/sitecore/admin/CymeVexCryptoTool.aspx");
             Assert.Equal(HttpStatusCode.OK, page.StatusCode);
-            Assert.Contains("cymevex.cryptokeys.expired", page.Content.ReadAsStringAsync().Result);
+            var form = page.Content.ReadAsStringAsync().Result;
+            Assert.Contains("cymevex.cryptokeys.expired", form);
 
             var refused = this.host.Send(Editor, HttpMethod.Get, "/sitecore/admin/CymeVexCryptoTool.aspx");
             Assert.Equal(HttpStatusCode.Found, refused.StatusCode);
             Assert.StartsWith("/sitecore/login", refused.Headers.Location.OriginalString);
+
+            // An editor's post-back of the Run button is redirected too, and starts no job.
+            var fields = new[] { "__VIEWSTATE", "__EVENTVALIDATION" }.ToDictionary(name => name, name => Regex.Match(form, "id=\"" + name + "\" value=\"([^\"]*)\"").Groups[1].Value);
+            fields["RunButton"] = "Run";
+            Assert.Equal(HttpStatusCode.Found, this.host.Send(Editor, HttpMethod.Post, "/sitecore/admin/CymeVexCryptoTool.aspx", new FormUrlEncodedContent(fields)).StatusCode);
+            Assert.DoesNotContain("disabled", this.host.Send(Admin, HttpMethod.Get, "/sitecore/admin/CymeVexCryptoTool.aspx").Content.ReadAsStringAsync().Result);
         }
     }
 }

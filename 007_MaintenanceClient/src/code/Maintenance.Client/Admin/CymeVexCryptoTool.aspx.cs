@@ -55,7 +55,7 @@ namespace Sitecore.CymeVex.Maintenance.Client.Admin
                 {
                     string tLoginPage = string.Format(CultureInfo.InvariantCulture, "{0}?returnUrl={1}", Sitecore.Context.Site.LoginPage, Server.UrlEncode(Request.Url.ToString()));
 
-                    Response.Redirect(tLoginPage, false);
+                    Response.Redirect(tLoginPage, true);
                     HttpContext.Current.ApplicationInstance.CompleteRequest();
                     return;
                 }
@@ -85,15 +85,15 @@ namespace Sitecore.CymeVex.Maintenance.Client.Admin
             var tJob = new Job(tJobOptions);
             tCryptoToolProcess.OnProgressChanged += reportedProgress =>
             {
-                tJob.Status.Messages.Clear();
-                tJob.Status.Messages.Add(reportedProgress.Description);
+                tJob.Status.Messages.Insert(0, reportedProgress.Description);
+                while (tJob.Status.Messages.Count > 1) tJob.Status.Messages.RemoveAt(1);
                 tJob.Status.Processed = reportedProgress.Current;
                 tJob.Status.Total = reportedProgress.Total;
             };
             tCryptoToolProcess.OnFatalError += () =>
             {
-                tJob.Status.Messages.Clear();
-                tJob.Status.Messages.Add("Failed.");
+                tJob.Status.Messages.Insert(0, "Failed.");
+                while (tJob.Status.Messages.Count > 1) tJob.Status.Messages.RemoveAt(1);
                 tJob.Status.Failed = true;
             };
             JobManager.Start(tJob);
