@@ -178,5 +178,22 @@ namespace Sitecore.CymeVex.Tests
             Assert.NotEqual(renewed.AccessToken, stored);
             Assert.Equal(fresh.AccountCredentials.AccessToken, Scenario.Clients.GetKomfoClient(fresh.Id).AccountCredentials.AccessToken);
         }
+
+        [Fact]
+        public void PostingAfterARenewalUsesTheRenewedToken()
+        {
+            ModuleFixture.Start();
+            var client = Scenario.CreateClient();
+            client.AccountCredentials.AccessToken = "token-komfo-no-longer-accepts";
+            client.AccountCredentials.RequestedDate = DateTime.UtcNow - client.AccountCredentials.ExpiresIn + TimeSpan.FromHours(12);
+            Scenario.Clients.UpdateKomfoClient(client);
+            var audience = Scenario.CreateAudience(client);
+            Agent<PostCustomAudiencesAgent>().Run().Wait();
+            Assert.Equal((int)KomfoStatusCode.InvalidAccessToken, Scenario.Audiences.GetPostingStatus(audience.Id).KomfoStatusCode);
+
+            Agent<RenewKomfoClientsCredentialsAgent>().Run().Wait();
+            Agent<PostCustomAudiencesAgent>().Run().Wait();
+            AssertPosted(audience.Id);
+        }
     }
 }

@@ -161,7 +161,7 @@ namespace Sitecore.CymeVex.Schedules
                 }
 
                 ExecutingContext.Current.Log.LogMessage($"Komfo Clients count: {komfoClients.Count}", LogLevel.Debug, this);
-                Parallel.ForEach(komfoClients, async komfoClient => await this.ProcessKomfoClient(komfoClient));
+                Parallel.ForEach(komfoClients, komfoClient => this.ProcessKomfoClient(komfoClient).Wait());
             }
             catch (Exception ex)
             {

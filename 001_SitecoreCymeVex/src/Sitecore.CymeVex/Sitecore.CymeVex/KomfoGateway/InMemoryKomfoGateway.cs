@@ -23,6 +23,7 @@ namespace Sitecore.CymeVex.KomfoGateway
     public InMemoryKomfoGateway(Guid komfoClientId, AccountCredentials accountCredentials, IKomfoSessions komfoSessions)
     {
       KomfoClientId = komfoClientId;
+      AccessToken = accountCredentials.AccessToken;
       KomfoSession = komfoSessions.Authenticated
         .Token(new Token { AccessToken = accountCredentials.AccessToken, ExpiresIn = accountCredentials.ExpiresIn })
         .Create();
@@ -31,6 +32,8 @@ namespace Sitecore.CymeVex.KomfoGateway
     }
 
     protected Guid KomfoClientId { get; private set; }
+
+    internal string AccessToken { get; private set; }
 
     protected IAuthenticatedSession KomfoSession { get; private set; }
 

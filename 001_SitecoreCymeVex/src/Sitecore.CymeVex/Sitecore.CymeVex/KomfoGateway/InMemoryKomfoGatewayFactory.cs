@@ -15,19 +15,19 @@ namespace Sitecore.CymeVex.KomfoGateway
     protected IKomfoSessions KomfoSessions { get; private set; }
     
     private static readonly object syncRoot = new object();
-    private static readonly ConcurrentDictionary<Guid, IKomfoGateway> komfoGateways = new ConcurrentDictionary<Guid, IKomfoGateway>();
+    private static readonly ConcurrentDictionary<Guid, InMemoryKomfoGateway> komfoGateways = new ConcurrentDictionary<Guid, InMemoryKomfoGateway>();
 
     public IKomfoGateway GetKomfoGateway(Guid komfoClientId, AccountCredentials accountCredentials)
     {
       lock (syncRoot)
       {
-        if (komfoGateways.ContainsKey(komfoClientId))
+        if (komfoGateways.ContainsKey(komfoClientId) && komfoGateways[komfoClientId].AccessToken == accountCredentials.AccessToken)
         {
           return komfoGateways[komfoClientId];
         }
 
         var komfoGateway = new InMemoryKomfoGateway(komfoClientId, accountCredentials, KomfoSessions);
-        komfoGateways.TryAdd(komfoClientId, komfoGateway);
+        komfoGateways[komfoClientId] = komfoGateway;
         return komfoGateway;
       }
     }
