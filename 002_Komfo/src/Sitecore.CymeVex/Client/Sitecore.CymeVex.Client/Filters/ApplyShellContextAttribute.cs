@@ -9,17 +9,17 @@ namespace Sitecore.CymeVex.Client.Filters
     [AttributeUsage(AttributeTargets.Method)]
     public class ApplyShellContextAttribute : ActionFilterAttribute
     {
-        private SiteContextSwitcher siteContextSwitcher;
+        private const string SiteContextSwitcherKey = "CymeVex.ApplyShellContext.SiteContextSwitcher";
 
         public override void OnActionExecuting(HttpActionContext actionContext)
         {
             Context.Items["sc_Language"] = null;
-            this.siteContextSwitcher = new SiteContextSwitcher(SiteContext.GetSite("shell"));
+            actionContext.Request.Properties[SiteContextSwitcherKey] = new SiteContextSwitcher(SiteContext.GetSite("shell"));
         }
 
         public override void OnActionExecuted(HttpActionExecutedContext actionExecutedContext)
         {
-            this.siteContextSwitcher.Dispose();
+            ((SiteContextSwitcher)actionExecutedContext.Request.Properties[SiteContextSwitcherKey]).Dispose();
         }
     }
 }
