@@ -45,7 +45,7 @@ namespace Sitecore.CymeVex.DataAccess.CustomItems
 
       public int CallsPerMinute
       {
-         get { return int.Parse(this[TemplateFieldIDs.KomfoClient.CallsPerMinute]); }
+         get { int callsPerMinute; return int.TryParse(this[TemplateFieldIDs.KomfoClient.CallsPerMinute], NumberStyles.Integer, CultureInfo.InvariantCulture, out callsPerMinute) ? callsPerMinute : 0; }
          set { this[TemplateFieldIDs.KomfoClient.CallsPerMinute] = value.ToString(CultureInfo.InvariantCulture); }
       }
 

@@ -274,6 +274,11 @@ namespace Sitecore.CymeVex.DataAccess
             customAudienceId));
       }
 
+      foreach (Item oldBackup in postingStatusItem.Children.Where(childItem => childItem.TemplateID == TemplateIDs.CustomAudiencePostingStatus.ID).ToList())
+      {
+        oldBackup.Delete();
+      }
+
       postingStatusItem.CopyTo(postingStatusItem, Translate.Text("Posting status backup"));
     }
 
