@@ -24,7 +24,7 @@ namespace Sitecore.CymeVex.DataAccess.SqlServer.Tables {
 		/// </summary>
 		/// <returns>The integer hash code value.</returns>
 		public override int GetHashCode() {
-			return ColumnName.GetHashCode();
+			return StringComparer.InvariantCultureIgnoreCase.GetHashCode(ColumnName);
 		}
 
 		/// <summary>
