@@ -21,12 +21,13 @@ namespace Sitecore.CymeVex.KomfoGateway
     {
       lock (syncRoot)
       {
-        if (komfoGateways.ContainsKey(komfoClientId) && komfoGateways[komfoClientId].AccessToken == accountCredentials.AccessToken)
+        InMemoryKomfoGateway komfoGateway;
+        if (komfoGateways.TryGetValue(komfoClientId, out komfoGateway) && komfoGateway.AccessToken == accountCredentials.AccessToken)
         {
-          return komfoGateways[komfoClientId];
+          return komfoGateway;
         }
 
-        var komfoGateway = new InMemoryKomfoGateway(komfoClientId, accountCredentials, KomfoSessions);
+        komfoGateway = new InMemoryKomfoGateway(komfoClientId, accountCredentials, KomfoSessions);
         komfoGateways[komfoClientId] = komfoGateway;
         return komfoGateway;
       }
