@@ -108,12 +108,12 @@ namespace Sitecore.CymeVex.Schedules
                 return;
             }
 
-            var isRun = false;
+            var isRunAlready = false;
             lock (SyncRoot)
             {
                 if (IsRun)
                 {
-                    isRun = true;
+                    isRunAlready = true;
                 }
                 else
                 {
@@ -121,7 +121,7 @@ namespace Sitecore.CymeVex.Schedules
                 }
             }
 
-            if (isRun)
+            if (isRunAlready)
             {
                 ExecutingContext.Current.Log.LogMessage("The renew Komfo Clients credentials agent is running already. Skipped.", LogLevel.Info, this);
                 return;
@@ -193,7 +193,7 @@ namespace Sitecore.CymeVex.Schedules
                                                         .Tokens
                                                         .ClientId(komfoClient.ApplicationCredentials.ApplicationId)
                                                         .ClientSecret(komfoClient.ApplicationCredentials.ApplicationSecret)
-                                                        .Scopes((TokenScopes)3)
+                                                        .Scopes(TokenScopes.Read | TokenScopes.Write)
                                                         .Create();
                         ExecutingContext.Current.Log.LogMessage($"Executing the tokens request.", LogLevel.Debug, this);
                         tokensResponse = await komfoSession.ExecuteAsync(tokensRequest);
