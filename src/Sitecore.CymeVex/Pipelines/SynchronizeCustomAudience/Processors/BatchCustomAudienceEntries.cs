@@ -7,7 +7,6 @@ using Sitecore.CymeVex.Infrastructure;
 using Sitecore.CymeVex.Infrastructure.Logging;
 using Sitecore.CymeVex.Requests;
 using KomfoSharp.Configuration.Providers;
-using CustomAudienceSyncStates = Sitecore.CymeVex.Pipelines.SynchronizeCustomAudience.SynchronizeCustomAudienceStates;
 
 namespace Sitecore.CymeVex.Pipelines.SynchronizeCustomAudience.Processors
 {
@@ -56,7 +55,7 @@ namespace Sitecore.CymeVex.Pipelines.SynchronizeCustomAudience.Processors
         {
             this.EnterState(
                 args.CustomAudience.Id, 
-                CustomAudienceSyncStates.Batching(CustomAudienceSync.States), 
+                SynchronizeCustomAudienceStates.Batching(CustomAudienceSync.States), 
                 CustomAudienceManager);
 
             CustomAudienceSyncCancelRequests.ThrowIfAdded(args.CustomAudience.Id);

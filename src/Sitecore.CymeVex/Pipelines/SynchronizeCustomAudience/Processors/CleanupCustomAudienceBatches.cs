@@ -3,7 +3,6 @@ using Sitecore.CymeVex.Domain;
 using Sitecore.CymeVex.Domain.Model;
 using Sitecore.CymeVex.Domain.Repositories;
 using Sitecore.CymeVex.Requests;
-using CustomAudienceSyncStates = Sitecore.CymeVex.Pipelines.SynchronizeCustomAudience.SynchronizeCustomAudienceStates;
 
 namespace Sitecore.CymeVex.Pipelines.SynchronizeCustomAudience.Processors
 {
@@ -29,7 +28,7 @@ namespace Sitecore.CymeVex.Pipelines.SynchronizeCustomAudience.Processors
         {
             this.EnterState(
                 args.CustomAudience.Id, 
-                CustomAudienceSyncStates.Cleanup(CustomAudienceSync.States), 
+                SynchronizeCustomAudienceStates.Cleanup(CustomAudienceSync.States), 
                 CustomAudienceManager);
 
             CustomAudienceSyncCancelRequests.ThrowIfAdded(args.CustomAudience.Id);

@@ -17,7 +17,6 @@ using Sitecore.ListManagement.ContentSearch.Model;
 using Sitecore.Social.Connector.Providers;
 using Sitecore.Social.Domain.Model;
 using Sitecore.Social.Infrastructure;
-using CustomAudienceSyncStates = Sitecore.CymeVex.Pipelines.SynchronizeCustomAudience.SynchronizeCustomAudienceStates;
 using ListManager = Sitecore.ListManagement.ListManager<Sitecore.ListManagement.ContentSearch.Model.ContactList, Sitecore.ListManagement.ContentSearch.Model.ContactData>;
 
 namespace Sitecore.CymeVex.Pipelines.SynchronizeCustomAudience.Processors
@@ -83,7 +82,7 @@ namespace Sitecore.CymeVex.Pipelines.SynchronizeCustomAudience.Processors
         {
             this.EnterState(
                 args.CustomAudience.Id, 
-                CustomAudienceSyncStates.Reading(CustomAudienceSync.States), 
+                SynchronizeCustomAudienceStates.Reading(CustomAudienceSync.States), 
                 CustomAudienceManager);
 
             CustomAudienceSyncCancelRequests.ThrowIfAdded(args.CustomAudience.Id);
