@@ -78,11 +78,11 @@ namespace Sitecore.CymeVex
 
             using (var session = KomfoSessions.NonAuthenticated.Create())
             {
-                ITokensRequest tokenRequestData = session.Requests.OAuth20.Tokens.ClientId(applicationCredentials.ApplicationId).ClientSecret(applicationCredentials.ApplicationSecret).Scopes(TokenScopes.Read | TokenScopes.Write).Create();
+                ITokensRequest tokensRequest = session.Requests.OAuth20.Tokens.ClientId(applicationCredentials.ApplicationId).ClientSecret(applicationCredentials.ApplicationSecret).Scopes(TokenScopes.Read | TokenScopes.Write).Create();
 
-                var tokenResponseData = await session.ExecuteAsync(tokenRequestData);
+                var tokensResponse = await session.ExecuteAsync(tokensRequest);
 
-                KomfoClient komfoClient = new KomfoClient(komfoClientName, applicationCredentials, new AccountCredentials(tokenResponseData.Data.AccessToken, tokenResponseData.Data.ExpiresIn, DateTime.UtcNow));
+                KomfoClient komfoClient = new KomfoClient(komfoClientName, applicationCredentials, new AccountCredentials(tokensResponse.Data.AccessToken, tokensResponse.Data.ExpiresIn, DateTime.UtcNow));
 
                 if (disableSecurityCheck)
                 {

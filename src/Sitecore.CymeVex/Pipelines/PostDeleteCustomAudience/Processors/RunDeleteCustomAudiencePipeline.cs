@@ -15,12 +15,12 @@ namespace Sitecore.CymeVex.Pipelines.PostDeleteCustomAudience.Processors
 
         public void Process(PostDeleteCustomAudiencePipelineArgs args)
         {
-            var deleteCustomAudinceArgs = new DeleteCustomAudiencePipelineArgs(
+            var deleteCustomAudienceArgs = new DeleteCustomAudiencePipelineArgs(
                 args.CustomAudience.Id
             );
 
             var pipeline = new DeleteCustomAudiencePipeline(CorePipeline);
-            pipeline.Run(deleteCustomAudinceArgs);
+            pipeline.Run(deleteCustomAudienceArgs);
         }
     }
 }

@@ -33,8 +33,7 @@ namespace Sitecore.CymeVex.Pipelines.PostNewCustomAudience.Processors
               .Campaigns.CampaignId(args.CustomAudience.ExternalData.ExternalCampaignId)
               .CustomAudiences.WithPolling(_ => null).Create();
             Infrastructure.ExecutingContext.Current.Log.LogObject(campaignCustomAudiencesRequest, "Execute request", Infrastructure.Logging.LogLevel.Debug, this);
-            var response = await komfoSession.ExecuteAsync(campaignCustomAudiencesRequest);
-            return response;
+            return await komfoSession.ExecuteAsync(campaignCustomAudiencesRequest);
           }, KomfoRequestPriority, KomfoRequestTimeout).Result;
         }
         catch (AggregateException ex)
@@ -55,20 +54,19 @@ namespace Sitecore.CymeVex.Pipelines.PostNewCustomAudience.Processors
         }
       }
 
-      IAddCustomAudienceToCampaignResponse addCustomAudience;
+      IAddCustomAudienceToCampaignResponse addCustomAudienceResponse;
       try
       {
-        addCustomAudience = komfoGateway.ExecuteByPriority(
+        addCustomAudienceResponse = komfoGateway.ExecuteByPriority(
           async komfoSession =>
           {
             var addCustomAudienceRequest = komfoSession.Requests.Ads
               .Campaigns.CampaignId(args.CustomAudience.ExternalData.ExternalCampaignId)
-              .CustomAudiences.Add(customAudience => customAudience
+              .CustomAudiences.Add(builder => builder
               .CustomAudienceId(args.CustomAudience.ExternalData.ExternalCustomAudienceId))
               .WithPolling(_ => null).Create();
             Infrastructure.ExecutingContext.Current.Log.LogObject(addCustomAudienceRequest, "Execute request", Infrastructure.Logging.LogLevel.Debug, this);
-            var response = await komfoSession.ExecuteAsync(addCustomAudienceRequest);
-            return response;
+            return await komfoSession.ExecuteAsync(addCustomAudienceRequest);
           }, KomfoRequestPriority, KomfoRequestTimeout).Result;
       }
       catch (AggregateException ex)
@@ -81,7 +79,7 @@ namespace Sitecore.CymeVex.Pipelines.PostNewCustomAudience.Processors
         throw flatten.InnerException;
       }
       
-      Infrastructure.ExecutingContext.Current.Log.LogObject(addCustomAudience, "Received response", Infrastructure.Logging.LogLevel.Debug, this);
+      Infrastructure.ExecutingContext.Current.Log.LogObject(addCustomAudienceResponse, "Received response", Infrastructure.Logging.LogLevel.Debug, this);
     }
   }
 }

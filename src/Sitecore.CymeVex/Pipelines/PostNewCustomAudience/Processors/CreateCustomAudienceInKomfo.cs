@@ -26,19 +26,18 @@ namespace Sitecore.CymeVex.Pipelines.PostNewCustomAudience.Processors
       }
 
       var komfoGateway = KomfoGatewayFactory.GetKomfoGateway(args.CustomAudience.KomfoClientId, args.AccountCredentials);
-      INewCustomAudienceResponse postCustomAudience;
+      INewCustomAudienceResponse newCustomAudienceResponse;
       try
       {
-        postCustomAudience = komfoGateway.ExecuteByPriority(
+        newCustomAudienceResponse = komfoGateway.ExecuteByPriority(
           async komfoSession =>
           {
-            var newCustomAudience = komfoSession.Requests.Ads.CustomAudiences.New(_ => _
+            var newCustomAudienceRequest = komfoSession.Requests.Ads.CustomAudiences.New(builder => builder
               .Name(args.CustomAudience.Name)
               .Description(args.CustomAudience.Description))
               .WithPolling(_ => null).Create();
-            Infrastructure.ExecutingContext.Current.Log.LogObject(newCustomAudience, "Execute request", Infrastructure.Logging.LogLevel.Debug, this);
-            var response = await komfoSession.ExecuteAsync(newCustomAudience);
-            return response;
+            Infrastructure.ExecutingContext.Current.Log.LogObject(newCustomAudienceRequest, "Execute request", Infrastructure.Logging.LogLevel.Debug, this);
+            return await komfoSession.ExecuteAsync(newCustomAudienceRequest);
           }, KomfoRequestPriority, KomfoRequestTimeout).Result;
       }
       catch (AggregateException ex)
@@ -51,8 +50,8 @@ namespace Sitecore.CymeVex.Pipelines.PostNewCustomAudience.Processors
         throw flatten.InnerException;
       }
       
-      Infrastructure.ExecutingContext.Current.Log.LogObject(postCustomAudience, "Received response", Infrastructure.Logging.LogLevel.Debug, this);
-      args.CustomAudience.ExternalData.ExternalCustomAudienceId = postCustomAudience.Data.CustomAudienceId;
+      Infrastructure.ExecutingContext.Current.Log.LogObject(newCustomAudienceResponse, "Received response", Infrastructure.Logging.LogLevel.Debug, this);
+      args.CustomAudience.ExternalData.ExternalCustomAudienceId = newCustomAudienceResponse.Data.CustomAudienceId;
     }
   }
 }

@@ -75,8 +75,7 @@ namespace Sitecore.CymeVex.Pipelines.SynchronizeCustomAudience.Processors
                                 args.CustomAudience.ExternalData.ExternalCustomAudienceId)
                                 .Status.WithPolling().Create();
                         ExecutingContext.Current.Log.LogObject(statusRequest, "Executing request", LogLevel.Trace, this);
-                        ICustomAudienceStatusResponse response = await komfoSession.ExecuteAsync(statusRequest);
-                        return response;
+                        return await komfoSession.ExecuteAsync(statusRequest);
                     }, this.KomfoRequestPriority, this.KomfoRequestTimeout).Result;
             }
             catch (AggregateException exception)
@@ -92,12 +91,12 @@ namespace Sitecore.CymeVex.Pipelines.SynchronizeCustomAudience.Processors
 
             ExecutingContext.Current.Log.LogObject(statusResponse, "Received response", LogLevel.Trace, this);
 
-            CustomAudienceSyncStatus statusOfSyncs = this.CustomAudienceManager.GetSyncStatus(
+            CustomAudienceSyncStatus syncStatus = this.CustomAudienceManager.GetSyncStatus(
                 args.CustomAudience.Id);
-            Assert.IsFalse(statusOfSyncs.IsEmpty, "syncStatus.IsEmpty");
-            statusOfSyncs.InvalidEntries = statusResponse.Data.InvalidEntries;
-            statusOfSyncs.ApproximateSize = statusResponse.Data.ApproximateSize;
-            this.CustomAudienceManager.UpdateSyncStatus(statusOfSyncs);
+            Assert.IsFalse(syncStatus.IsEmpty, "syncStatus.IsEmpty");
+            syncStatus.InvalidEntries = statusResponse.Data.InvalidEntries;
+            syncStatus.ApproximateSize = statusResponse.Data.ApproximateSize;
+            this.CustomAudienceManager.UpdateSyncStatus(syncStatus);
         }
 
         #endregion
