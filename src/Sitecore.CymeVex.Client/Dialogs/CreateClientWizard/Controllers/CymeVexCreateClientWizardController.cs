@@ -60,11 +60,10 @@ namespace Sitecore.CymeVex.Client.Dialogs.CreateClientWizard.Controllers
                     .Create();
 
                 var tokensResponse = await nonAuthenticatedSession.ExecuteAsync(tokensRequest).ConfigureAwait(true);
-                var accessTokenResponse = tokensResponse;
                 return new AccountCredentialsModel
                 {
-                    EncryptedAccessToken = this.CryptoService.EncryptAndConvertToBase64String(accessTokenResponse.Data.AccessToken), 
-                    ExpiresIn = accessTokenResponse.Data.ExpiresIn
+                    EncryptedAccessToken = this.CryptoService.EncryptAndConvertToBase64String(tokensResponse.Data.AccessToken), 
+                    ExpiresIn = tokensResponse.Data.ExpiresIn
                 };
             }            
         }

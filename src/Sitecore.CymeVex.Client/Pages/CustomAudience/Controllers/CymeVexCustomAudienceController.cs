@@ -327,7 +327,7 @@ namespace Sitecore.CymeVex.Client.Pages.CustomAudience.Controllers
         DisplayName = item.DisplayName,
         TemplateId = item.TemplateID.ToString(),
         TemplateName = item.TemplateName,
-        Fields = item.Fields.Select(f => f).ToDictionary(x => x.ID.ToString(), x => new UiItemFieldModel { Name = x.Name, Value = x.Value })
+        Fields = item.Fields.ToDictionary(x => x.ID.ToString(), x => new UiItemFieldModel { Name = x.Name, Value = x.Value })
       });
     }
 
@@ -379,8 +379,8 @@ namespace Sitecore.CymeVex.Client.Pages.CustomAudience.Controllers
         {
           SyncStatusText = UiTranslate.CustomAudienceSyncStatus(customAudienceSyncStatus),
           SyncProgress = customAudienceSyncStatus.SyncProgress,
-          PreviousUpdate = customAudienceSyncStatus.PreviousUpdate.HasValue ? customAudienceSyncStatus.PreviousUpdate.Value.ToServerTimeZone().ToIso() : (string)null,
-          ApproximateNextUpdate = customAudienceSyncStatus.SyncSchedule == CustomAudienceSyncSchedule.Paused ? UiTranslate.Translate.Text("Paused") : (customAudienceSyncStatus.ApproximateNextUpdate.HasValue ? customAudienceSyncStatus.ApproximateNextUpdate.Value.ToServerTimeZone().ToIso() : (string)null),
+          PreviousUpdate = customAudienceSyncStatus.PreviousUpdate.HasValue ? customAudienceSyncStatus.PreviousUpdate.Value.ToServerTimeZone().ToIso() : null,
+          ApproximateNextUpdate = customAudienceSyncStatus.SyncSchedule == CustomAudienceSyncSchedule.Paused ? UiTranslate.Translate.Text("Paused") : (customAudienceSyncStatus.ApproximateNextUpdate.HasValue ? customAudienceSyncStatus.ApproximateNextUpdate.Value.ToServerTimeZone().ToIso() : null),
           KomfoStatusCode = customAudienceSyncStatus.KomfoStatusCode,
           NumberOfFailures = customAudienceSyncStatus.NumberOfFailures,
           ApproximateSize = customAudienceSyncStatus.ApproximateSize

@@ -130,8 +130,8 @@ namespace Sitecore.CymeVex.Client.Pages.CustomAudiences.Controllers
                         campaignDictionary.Add(customAudience.CampaignId, campaign);
                     }
 
-                    var postingState = this.CustomAudienceManager.GetPostingStatus(customAudience.Id);
-                    var syncState = this.CustomAudienceManager.GetSyncStatus(customAudience.Id);
+                    var postingStatus = this.CustomAudienceManager.GetPostingStatus(customAudience.Id);
+                    var syncStatus = this.CustomAudienceManager.GetSyncStatus(customAudience.Id);
 
                     var model = new CustomAudienceModel
                     {
@@ -140,8 +140,8 @@ namespace Sitecore.CymeVex.Client.Pages.CustomAudiences.Controllers
                         KomfoClient = komfoClientDictionary[customAudience.KomfoClientId],
                         ListName = contactListDictionary[customAudience.ContactListId] == null ? Translate.Text("Unavailable") : contactListDictionary[customAudience.ContactListId].Name,
                         NumberOfContacts = contactListDictionary[customAudience.ContactListId] == null ? (int?)null : contactListDictionary[customAudience.ContactListId].Recipients,
-                        Status = this.UiTranslate.CustomAudiencePostingStatus(postingState),
-                        ApproximateSize = syncState.IsEmpty ? (int?)null : syncState.ApproximateSize,
+                        Status = this.UiTranslate.CustomAudiencePostingStatus(postingStatus),
+                        ApproximateSize = syncStatus.IsEmpty ? null : syncStatus.ApproximateSize,
                         ExperienceAnalyticsCampaignReportUrl = campaignDictionary[customAudience.CampaignId] == null ? null : linkBuilder.GetReportLink(campaignDictionary[customAudience.CampaignId])
                     };
 
