@@ -4,7 +4,7 @@ namespace Sitecore.CymeVex.DataAccess.Common
 {
     public static class TemplateFieldIDs
     {
-        #region FenrarixClient
+        #region KomfoClient
 
         public static class KomfoClient
         {
@@ -17,7 +17,7 @@ namespace Sitecore.CymeVex.DataAccess.Common
             public static readonly ID RequestedDate = ID.Parse("{BCC4D010-4C37-4B26-B5CE-C6D1E8CF6D2E}");
         }
 
-        #endregion FenrarixClient
+        #endregion KomfoClient
 
         #region CustomAudience
 
@@ -25,7 +25,7 @@ namespace Sitecore.CymeVex.DataAccess.Common
         {
             public static readonly ID Name = ID.Parse("{A934A689-AECD-4178-93EE-8CB7A862520D}");
             public static readonly ID Description = ID.Parse("{34F733FB-1775-4D05-9298-A9F51AA71B52}");
-            public static readonly ID FenrarixClient = ID.Parse("{FF506703-7B13-420E-853B-5A1736FB7046}");
+            public static readonly ID KomfoClient = ID.Parse("{FF506703-7B13-420E-853B-5A1736FB7046}");
             public static readonly ID Campaign = ID.Parse("{B914F6E4-3F52-44FC-976D-B59E80B3A286}");
             public static readonly ID ContactList = ID.Parse("{CD7380AC-AE80-4637-A789-0D00C9A943E6}");
             public static readonly ID UpdateFrequency = ID.Parse("{062FCAFF-16B0-4B35-BDC0-B3D8D27A47EC}");
@@ -44,7 +44,7 @@ namespace Sitecore.CymeVex.DataAccess.Common
             public static readonly ID PostingProgress = ID.Parse("{A2A0B7EE-9CF0-4588-9237-81645EAADC15}");
             public static readonly ID PostingTimeout = ID.Parse("{D9E3911E-C22E-4FBB-998D-B1A6767134BF}");
             public static readonly ID PostedDate = ID.Parse("{9EE6976C-F343-4AC1-B867-4F22F8CB93E4}");
-            public static readonly ID FenrarixStatusCode = ID.Parse("{09CCCA8F-AB73-41B0-A129-87EB40E2ADC8}");
+            public static readonly ID KomfoStatusCode = ID.Parse("{09CCCA8F-AB73-41B0-A129-87EB40E2ADC8}");
         }
 
         #endregion CustomAudiencePostingStatus

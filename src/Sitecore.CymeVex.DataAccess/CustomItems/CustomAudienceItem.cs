@@ -48,12 +48,12 @@ namespace Sitecore.CymeVex.DataAccess.CustomItems
             get
             {
                 ID result;
-                return ID.TryParse(this[TemplateFieldIDs.CustomAudience.FenrarixClient], out result) ? result : ID.Null;
+                return ID.TryParse(this[TemplateFieldIDs.CustomAudience.KomfoClient], out result) ? result : ID.Null;
             }
 
             set
             {
-                this[TemplateFieldIDs.CustomAudience.FenrarixClient] = value.IsNull ? string.Empty : value.ToString();
+                this[TemplateFieldIDs.CustomAudience.KomfoClient] = value.IsNull ? string.Empty : value.ToString();
             }
         }
 

@@ -75,12 +75,12 @@ namespace Sitecore.CymeVex.DataAccess.CustomItems
             get
             {
                 int result;
-                return string.IsNullOrEmpty(this[TemplateFieldIDs.CustomAudiencePostingStatus.FenrarixStatusCode]) || !int.TryParse(this[TemplateFieldIDs.CustomAudiencePostingStatus.FenrarixStatusCode], NumberStyles.Integer, CultureInfo.InvariantCulture, out result) ? (int?)null : result;
+                return string.IsNullOrEmpty(this[TemplateFieldIDs.CustomAudiencePostingStatus.KomfoStatusCode]) || !int.TryParse(this[TemplateFieldIDs.CustomAudiencePostingStatus.KomfoStatusCode], NumberStyles.Integer, CultureInfo.InvariantCulture, out result) ? (int?)null : result;
             }
 
             set
             {
-                this[TemplateFieldIDs.CustomAudiencePostingStatus.FenrarixStatusCode] = value.HasValue ? value.Value.ToString(CultureInfo.InvariantCulture) : string.Empty;
+                this[TemplateFieldIDs.CustomAudiencePostingStatus.KomfoStatusCode] = value.HasValue ? value.Value.ToString(CultureInfo.InvariantCulture) : string.Empty;
             }
         }
 
