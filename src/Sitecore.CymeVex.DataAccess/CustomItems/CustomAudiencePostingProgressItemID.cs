@@ -87,11 +87,11 @@ namespace Sitecore.CymeVex.DataAccess.CustomItems
         {
             var result =
                 (((object)postingProgressItemID) == null || postingProgressItemID.ItemID.IsNull) ?
-                (CustomAudiencePostingProgress?)CustomAudiencePostingProgress.None :
-                (postingProgressItemID == Pending ? (CustomAudiencePostingProgress?)CustomAudiencePostingProgress.Pending :
-                (postingProgressItemID == InProgress ? (CustomAudiencePostingProgress?)CustomAudiencePostingProgress.InProgress :
-                (postingProgressItemID == Failed ? (CustomAudiencePostingProgress?)CustomAudiencePostingProgress.Failed :
-                (postingProgressItemID == Succeeded ? (CustomAudiencePostingProgress?)CustomAudiencePostingProgress.Succeeded :
+                CustomAudiencePostingProgress.None :
+                (postingProgressItemID == Pending ? CustomAudiencePostingProgress.Pending :
+                (postingProgressItemID == InProgress ? CustomAudiencePostingProgress.InProgress :
+                (postingProgressItemID == Failed ? CustomAudiencePostingProgress.Failed :
+                (postingProgressItemID == Succeeded ? CustomAudiencePostingProgress.Succeeded :
                 (CustomAudiencePostingProgress?)null))));
 
             if (result != null)

@@ -76,10 +76,10 @@ namespace Sitecore.CymeVex.DataAccess.CustomItems
         {
             var result =
                 (((object)postingStateItemID) == null || postingStateItemID.ItemID.IsNull) ?
-                (CustomAudiencePostingState?)CustomAudiencePostingState.None :
-                (postingStateItemID == CreationRequested ? (CustomAudiencePostingState?)CustomAudiencePostingState.CreationRequested :
-                (postingStateItemID == DeletionRequested ? (CustomAudiencePostingState?)CustomAudiencePostingState.DeletionRequested :
-                (postingStateItemID == Posted ? (CustomAudiencePostingState?)CustomAudiencePostingState.Posted :
+                CustomAudiencePostingState.None :
+                (postingStateItemID == CreationRequested ? CustomAudiencePostingState.CreationRequested :
+                (postingStateItemID == DeletionRequested ? CustomAudiencePostingState.DeletionRequested :
+                (postingStateItemID == Posted ? CustomAudiencePostingState.Posted :
                 (CustomAudiencePostingState?)null)));
 
             if (result != null)

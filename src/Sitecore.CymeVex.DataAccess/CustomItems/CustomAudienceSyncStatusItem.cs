@@ -192,7 +192,7 @@ namespace Sitecore.CymeVex.DataAccess.CustomItems
       {
          get
          {
-            if ((!String.IsNullOrEmpty(this[TemplateFieldIDs.CustomAudienceSyncStatus.NumberOfFailures])))
+            if (!String.IsNullOrEmpty(this[TemplateFieldIDs.CustomAudienceSyncStatus.NumberOfFailures]))
                return int.Parse(this[TemplateFieldIDs.CustomAudienceSyncStatus.NumberOfFailures], NumberStyles.Integer, CultureInfo.InvariantCulture);
 
             return 0;
