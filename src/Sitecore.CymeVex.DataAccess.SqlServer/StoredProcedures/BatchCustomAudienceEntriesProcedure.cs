@@ -66,7 +66,7 @@ namespace Sitecore.CymeVex.DataAccess.SqlServer.StoredProcedures
 
             InnerCommand.ExecuteNonQuery();
 
-            batchId = !(InnerCommand.Parameters[BatchIdParameterName].Value is DBNull) ? (Guid?)InnerCommand.Parameters[BatchIdParameterName].Value : default(Guid?);
+            batchId = !(InnerCommand.Parameters[BatchIdParameterName].Value is DBNull) ? (Guid?)InnerCommand.Parameters[BatchIdParameterName].Value : null;
 
             return (int)InnerCommand.Parameters[ReturnValueParameterName].Value;
         }

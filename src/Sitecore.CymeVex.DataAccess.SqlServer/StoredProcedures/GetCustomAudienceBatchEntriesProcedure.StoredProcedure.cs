@@ -43,25 +43,25 @@ namespace Sitecore.CymeVex.DataAccess.SqlServer.StoredProcedures
 			switch (BatchSchema)
 			{
 				case CustomAudienceBatchSchema.Emails:
-				var emailHashColumnOrdindal = reader.GetOrdinal("EmailHash");
-				if (!reader.IsDBNull(emailHashColumnOrdindal)) {
-				customAudienceEntryData.EmailHash = reader.GetString(emailHashColumnOrdindal);
+				var emailHashColumnOrdinal = reader.GetOrdinal("EmailHash");
+				if (!reader.IsDBNull(emailHashColumnOrdinal)) {
+				customAudienceEntryData.EmailHash = reader.GetString(emailHashColumnOrdinal);
 				}
 				break;
 				case CustomAudienceBatchSchema.PhoneNumbers:
-				var phoneNumberHashColumnOrdindal = reader.GetOrdinal("PhoneNumberHash");
-				if (!reader.IsDBNull(phoneNumberHashColumnOrdindal)) {
-				customAudienceEntryData.PhoneNumberHash = reader.GetString(phoneNumberHashColumnOrdindal);
+				var phoneNumberHashColumnOrdinal = reader.GetOrdinal("PhoneNumberHash");
+				if (!reader.IsDBNull(phoneNumberHashColumnOrdinal)) {
+				customAudienceEntryData.PhoneNumberHash = reader.GetString(phoneNumberHashColumnOrdinal);
 				}
 				break;
 				case CustomAudienceBatchSchema.FacebookUids:
-				var facebookUidColumnOrdindal = reader.GetOrdinal("FacebookUid");
-				var facebookAppIdColumnOrdindal = reader.GetOrdinal("FacebookAppId");
-				if (!reader.IsDBNull(facebookUidColumnOrdindal)) {
-				customAudienceEntryData.FacebookUid = reader.GetString(facebookUidColumnOrdindal);
+				var facebookUidColumnOrdinal = reader.GetOrdinal("FacebookUid");
+				var facebookAppIdColumnOrdinal = reader.GetOrdinal("FacebookAppId");
+				if (!reader.IsDBNull(facebookUidColumnOrdinal)) {
+				customAudienceEntryData.FacebookUid = reader.GetString(facebookUidColumnOrdinal);
 				}
-				if (!reader.IsDBNull(facebookAppIdColumnOrdindal)) {
-				customAudienceEntryData.FacebookAppId = reader.GetString(facebookAppIdColumnOrdindal);
+				if (!reader.IsDBNull(facebookAppIdColumnOrdinal)) {
+				customAudienceEntryData.FacebookAppId = reader.GetString(facebookAppIdColumnOrdinal);
 				}
 				break;
 				default:

@@ -35,7 +35,7 @@ namespace Sitecore.CymeVex.DataAccess.SqlServer.StoredProcedures
 				if (!dr.Read()) {
 				    return CustomAudienceBatch.Empty;
 				}
-				var customAudienceBatch = new CustomAudienceBatch(
+				return new CustomAudienceBatch(
 					dr.GetGuid(dr.GetOrdinal(CustomAudienceBatchColumnName.CustomAudienceId)), 
 					(CustomAudienceBatchType)dr.GetByte(dr.GetOrdinal(CustomAudienceBatchColumnName.BatchType)), 
 					(CustomAudienceBatchSchema)dr.GetByte(dr.GetOrdinal(CustomAudienceBatchColumnName.BatchSchema))) {
@@ -43,7 +43,6 @@ namespace Sitecore.CymeVex.DataAccess.SqlServer.StoredProcedures
 					IsSent =  dr.GetBoolean(dr.GetOrdinal(CustomAudienceBatchColumnName.IsSent)),
 					EntriesSent =  dr.GetInt32(dr.GetOrdinal(CustomAudienceBatchColumnName.EntriesSent)),
 					};
-				return customAudienceBatch;
 			}
 		}
 	}

@@ -138,7 +138,7 @@ namespace Sitecore.CymeVex.DataAccess.SqlServer.Tables {
 		/// <param name="other">The CustomAudienceBatchColumnName instance to compare.</param>
 		/// <returns>True, if the CustomAudienceBatchColumnName instances to be equal.</returns>
 		public bool Equals( CustomAudienceBatchColumnName other ) {
-			if( other == (CustomAudienceBatchColumnName) null ) {
+			if( other == null ) {
 				return false;
 			}
 

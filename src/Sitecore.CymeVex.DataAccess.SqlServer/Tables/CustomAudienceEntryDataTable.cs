@@ -216,7 +216,7 @@ namespace Sitecore.CymeVex.DataAccess.SqlServer.Tables
 		/// <returns>True, if the CustomAudienceEntryColumnName instances to be equal.</returns>
 		public bool Equals( CustomAudienceEntryColumnName other )
 		{
-			if( other == (CustomAudienceEntryColumnName) null )
+			if( other == null )
 			{
 				return false;
 			}
