@@ -20,11 +20,11 @@ namespace Sitecore.CymeVex.Domain
     /// <summary>
     /// Gets the custom audiences.
     /// </summary>
-    /// <param name="fenrarixClientId">The fenrarix client identifier.</param>
+    /// <param name="komfoClientId">The Komfo client identifier.</param>
     /// <returns>
     /// The collection of custom audiences.
     /// </returns>
-    IEnumerable<CustomAudience> GetCustomAudiences(Guid fenrarixClientId);
+    IEnumerable<CustomAudience> GetCustomAudiences(Guid komfoClientId);
 
     /// <summary>
     /// Gets the custom audience.
@@ -81,9 +81,9 @@ namespace Sitecore.CymeVex.Domain
     /// <summary>
     /// Posts the custom audiences.
     /// </summary>
-    /// <param name="fenrarixClientId">The fenrarix client identifier.</param>
+    /// <param name="komfoClientId">The Komfo client identifier.</param>
     /// <param name="accountCredentials">The account credentials.</param>
-    void PostCustomAudiences(Guid fenrarixClientId, AccountCredentials accountCredentials);
+    void PostCustomAudiences(Guid komfoClientId, AccountCredentials accountCredentials);
 
     /// <summary>
     /// Posts the custom audience.
@@ -95,9 +95,9 @@ namespace Sitecore.CymeVex.Domain
     /// <summary>
     /// Syncs the custom audiences.
     /// </summary>
-    /// <param name="fenrarixClientId">The fenrarix client identifier.</param>
+    /// <param name="komfoClientId">The Komfo client identifier.</param>
     /// <param name="accountCredentials">The account credentials.</param>
-    void SyncCustomAudiences(Guid fenrarixClientId, AccountCredentials accountCredentials);
+    void SyncCustomAudiences(Guid komfoClientId, AccountCredentials accountCredentials);
 
     /// <summary>
     /// Indicates whether sync against custom audience is allowed.

@@ -6,57 +6,57 @@ namespace Sitecore.CymeVex.Domain
   using Sitecore.CymeVex.Domain.Model;
 
   /// <summary>
-  ///   Defines methods for getting Fenrarix client.
+  ///   Defines methods for getting Komfo client.
   /// </summary>
   public interface IKomfoClientManager
   {
     /// <summary>
-    /// Gets the fenrarix clients.
+    /// Gets the Komfo clients.
     /// </summary>
     /// <returns>
-    /// The collection of Fenrarix clients.
+    /// The collection of Komfo clients.
     /// </returns>
     IEnumerable<KomfoClient> GetKomfoClients();
 
     /// <summary>
-    /// Gets the fenrarix client.
+    /// Gets the Komfo client.
     /// </summary>
-    /// <param name="fenrarixClientId">The fenrarix client identifier.</param>
+    /// <param name="komfoClientId">The Komfo client identifier.</param>
     /// <returns>
-    /// The Fenrarix client.
+    /// The Komfo client.
     /// </returns>
-    KomfoClient GetKomfoClient(Guid fenrarixClientId);
+    KomfoClient GetKomfoClient(Guid komfoClientId);
 
     /// <summary>
-    /// Gets the fenrarix client.
+    /// Gets the Komfo client.
     /// </summary>
-    /// <param name="fenrarixClientName">Name of the fenrarix client.</param>
+    /// <param name="komfoClientName">Name of the Komfo client.</param>
     /// <returns>
-    /// The Fenrarix client.
+    /// The Komfo client.
     /// </returns>
-    KomfoClient GetKomfoClient(string fenrarixClientName);
+    KomfoClient GetKomfoClient(string komfoClientName);
 
     /// <summary>
-    /// Creates the fenrarix client.
+    /// Creates the Komfo client.
     /// </summary>
-    /// <param name="fenrarixClient">The fenrarix client.</param>
-    void CreateKomfoClient(KomfoClient fenrarixClient);
+    /// <param name="komfoClient">The Komfo client.</param>
+    void CreateKomfoClient(KomfoClient komfoClient);
 
     /// <summary>
-    /// Creates the fenrarix client.
+    /// Creates the Komfo client.
     /// </summary>
-    /// <param name="fenrarixClientName">Name of the fenrarix client.</param>
+    /// <param name="komfoClientName">Name of the Komfo client.</param>
     /// <param name="applicationCredentials">The application credentials.</param>
     /// <param name="disableSecurityCheck">if set to <c>true</c> [disable security check].</param>
     /// <returns>
-    /// The instance of Fenrarix client.
+    /// The instance of Komfo client.
     /// </returns>
-    Task<KomfoClient> CreateKomfoClientAsync(string fenrarixClientName, ApplicationCredentials applicationCredentials, bool disableSecurityCheck = true);
+    Task<KomfoClient> CreateKomfoClientAsync(string komfoClientName, ApplicationCredentials applicationCredentials, bool disableSecurityCheck = true);
 
     /// <summary>
-    /// Updates the fenrarix client.
+    /// Updates the Komfo client.
     /// </summary>
-    /// <param name="fenrarixClient">The fenrarix client.</param>
-    void UpdateKomfoClient(KomfoClient fenrarixClient);
+    /// <param name="komfoClient">The Komfo client.</param>
+    void UpdateKomfoClient(KomfoClient komfoClient);
   }
 }

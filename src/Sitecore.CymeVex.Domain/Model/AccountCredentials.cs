@@ -3,7 +3,7 @@ namespace Sitecore.CymeVex.Domain.Model
   using System;
 
   /// <summary>
-  ///   Stores user Fenrarix credentials.
+  ///   Stores user Komfo credentials.
   /// </summary>
   [Serializable]
   public class AccountCredentials

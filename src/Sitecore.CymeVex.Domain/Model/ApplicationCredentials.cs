@@ -3,7 +3,7 @@ namespace Sitecore.CymeVex.Domain.Model
   using System;
 
   /// <summary>
-  ///   Stores application Fenrarix credentials.
+  ///   Stores application Komfo credentials.
   /// </summary>
   [Serializable]
   public class ApplicationCredentials

@@ -3,7 +3,7 @@ namespace Sitecore.CymeVex.Domain.Model
   using System;
 
   /// <summary>
-  ///   Represents Fenrarix CustomAudience.
+  ///   Represents Komfo CustomAudience.
   /// </summary>
   [Serializable]
   public class CustomAudience
@@ -55,10 +55,10 @@ namespace Sitecore.CymeVex.Domain.Model
     public string Description { get; set; }
 
     /// <summary>
-    /// Gets or sets the fenrarix client identifier.
+    /// Gets or sets the Komfo client identifier.
     /// </summary>
     /// <value>
-    /// The fenrarix client identifier.
+    /// The Komfo client identifier.
     /// </value>
     public Guid KomfoClientId { get; set; }
 

@@ -3,7 +3,7 @@ namespace Sitecore.CymeVex.Domain.Model
   using System;
 
   /// <summary>
-  ///   Represents Fenrarix Custom Audience Batch.
+  ///   Represents Komfo Custom Audience Batch.
   /// </summary>
   [Serializable]
   public class CustomAudienceBatch

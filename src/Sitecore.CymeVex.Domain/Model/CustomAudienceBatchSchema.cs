@@ -3,7 +3,7 @@ namespace Sitecore.CymeVex.Domain.Model
   using System;
 
   /// <summary>
-  ///   Represents a Fenrarix Custom Audience Batch schemas.
+  ///   Represents a Komfo Custom Audience Batch schemas.
   /// </summary>
   [Serializable]
   public enum CustomAudienceBatchSchema

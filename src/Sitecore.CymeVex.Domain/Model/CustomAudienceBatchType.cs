@@ -3,7 +3,7 @@ namespace Sitecore.CymeVex.Domain.Model
   using System;
 
   /// <summary>
-  ///   Contains Fenrarix Custom Audience Batch Types.
+  ///   Contains Komfo Custom Audience Batch Types.
   /// </summary>
   [Serializable]
   public enum CustomAudienceBatchType

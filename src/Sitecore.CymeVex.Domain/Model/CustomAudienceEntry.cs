@@ -3,7 +3,7 @@ namespace Sitecore.CymeVex.Domain.Model
   using System;
 
   /// <summary>
-  ///   Represents Fenrarix Custom Audience Entry.
+  ///   Represents Komfo Custom Audience Entry.
   /// </summary>
   [Serializable]
   public class CustomAudienceEntry

@@ -3,7 +3,7 @@ namespace Sitecore.CymeVex.Domain.Model
   using System;
 
   /// <summary>
-  ///   Represents Fenrarix Custom Audience Entry Data.
+  ///   Represents Komfo Custom Audience Entry Data.
   /// </summary>
   [Serializable]
   public class CustomAudienceEntryData

@@ -3,7 +3,7 @@ namespace Sitecore.CymeVex.Domain.Model
   using System;
 
   /// <summary>
-  ///   Represents Fenrarix Custom Audience posting progress.
+  ///   Represents Komfo Custom Audience posting progress.
   /// </summary>
   [Serializable]
   public enum CustomAudiencePostingProgress

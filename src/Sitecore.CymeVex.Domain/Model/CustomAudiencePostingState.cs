@@ -3,7 +3,7 @@ namespace Sitecore.CymeVex.Domain.Model
   using System;
 
   /// <summary>
-  ///   Represents Fenrarix Custom Audience posting state.
+  ///   Represents Komfo Custom Audience posting state.
   /// </summary>
   [Serializable]
   public enum CustomAudiencePostingState
@@ -30,7 +30,7 @@ namespace Sitecore.CymeVex.Domain.Model
   }
 
   /// <summary>
-  /// Represents a Fenrarix Custom Audience posting status.
+  /// Represents a Komfo Custom Audience posting status.
   /// </summary>
   [Serializable]
   public class CustomAudiencePostingStatus
@@ -100,10 +100,10 @@ namespace Sitecore.CymeVex.Domain.Model
     public DateTime? PostedDate { get; set; }
 
     /// <summary>
-    /// Gets or sets the fenrarix's status code.
+    /// Gets or sets the Komfo's status code.
     /// </summary>
     /// <value>
-    /// The fenrarix's status code.
+    /// The Komfo's status code.
     /// </value>
     public int? KomfoStatusCode { get; set; }
 

@@ -3,7 +3,7 @@ namespace Sitecore.CymeVex.Domain.Model
   using System;
 
   /// <summary>
-  /// Represents what user data is used for matching contacts in Fenrarix.
+  /// Represents what user data is used for matching contacts in Komfo.
   /// </summary>
   [Serializable]
   [Flags]

@@ -3,7 +3,7 @@ namespace Sitecore.CymeVex.Domain.Model
   using System;
 
   /// <summary>
-  ///   Represents Fenrarix Custom Audience sync progress.
+  ///   Represents Komfo Custom Audience sync progress.
   /// </summary>
   [Serializable]
   public enum CustomAudienceSyncProgress

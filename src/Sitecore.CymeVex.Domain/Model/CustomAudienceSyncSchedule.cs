@@ -3,7 +3,7 @@ namespace Sitecore.CymeVex.Domain.Model
   using System;
 
   /// <summary>
-  ///   Represents Fenrarix Custom Audience sync scedule.
+  ///   Represents Komfo Custom Audience sync scedule.
   /// </summary>
   [Serializable]
   public enum CustomAudienceSyncSchedule

@@ -3,7 +3,7 @@ namespace Sitecore.CymeVex.Domain.Model
   using System;
 
   /// <summary>
-  /// Represents a Fenrarix Custom Audience sync status.
+  /// Represents a Komfo Custom Audience sync status.
   /// </summary>
   [Serializable]
   public class CustomAudienceSyncState : IEquatable<CustomAudienceSyncState>

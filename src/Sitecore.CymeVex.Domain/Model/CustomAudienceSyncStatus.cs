@@ -3,7 +3,7 @@ namespace Sitecore.CymeVex.Domain.Model
   using System;
 
   /// <summary>
-  /// Represents a Fenrarix Custom Audience sync status.
+  /// Represents a Komfo Custom Audience sync status.
   /// </summary>
   [Serializable]
   public class CustomAudienceSyncStatus
@@ -115,10 +115,10 @@ namespace Sitecore.CymeVex.Domain.Model
     public int? TotalEntries { get; set; }
 
     /// <summary>
-    /// Gets or sets the fenrarix's status code.
+    /// Gets or sets the Komfo's status code.
     /// </summary>
     /// <value>
-    /// The fenrarix's status code.
+    /// The Komfo's status code.
     /// </value>
     public int? KomfoStatusCode { get; set; }
 

@@ -3,13 +3,13 @@ namespace Sitecore.CymeVex.Domain.Model
   using System;
 
   /// <summary>
-  ///   Stores basic information about Fenrarix client.
+  ///   Stores basic information about Komfo client.
   /// </summary>
   [Serializable]
   public class KomfoClient
   {
     /// <summary>
-    /// Initializes a new instance of the <see cref="FenrarixClient"/> class.
+    /// Initializes a new instance of the <see cref="KomfoClient"/> class.
     /// </summary>
     public KomfoClient()
     {
@@ -18,7 +18,7 @@ namespace Sitecore.CymeVex.Domain.Model
     }
 
     /// <summary>
-    /// Initializes a new instance of the <see cref="FenrarixClient"/> class.
+    /// Initializes a new instance of the <see cref="KomfoClient"/> class.
     /// </summary>
     /// <param name="name">The name.</param>
     /// <param name="applicationCredentials">The application credentials.</param>

@@ -20,20 +20,20 @@ namespace Sitecore.CymeVex.Domain.Repositories
     /// <summary>
     /// Gets the custom audiences.
     /// </summary>
-    /// <param name="fenrarixClientId">The fenrarix client identifier.</param>
+    /// <param name="komfoClientId">The Komfo client identifier.</param>
     /// <returns>
     /// The collection of custom audiences.
     /// </returns>
-    IEnumerable<CustomAudience> GetCustomAudiences(Guid fenrarixClientId);
+    IEnumerable<CustomAudience> GetCustomAudiences(Guid komfoClientId);
 
     /// <summary>
     /// Gets the custom audiences count.
     /// </summary>
-    /// <param name="fenrarixClientId">The fenrarix client identifier.</param>
+    /// <param name="komfoClientId">The Komfo client identifier.</param>
     /// <returns>
     /// The count.
     /// </returns>
-    int GetCustomAudiencesCount(Guid fenrarixClientId);
+    int GetCustomAudiencesCount(Guid komfoClientId);
 
     /// <summary>
     /// Gets the custom audience.

@@ -5,46 +5,46 @@ namespace Sitecore.CymeVex.Domain.Repositories
   using Sitecore.CymeVex.Domain.Model;
 
   /// <summary>
-  ///   Defines Fenrarix client repository.
+  ///   Defines Komfo client repository.
   /// </summary>
   public interface IKomfoClientRepository
   {
     /// <summary>
-    /// Gets the fenrarix clients.
+    /// Gets the Komfo clients.
     /// </summary>
     /// <returns>
-    /// The collection of Fenrarix clients.
+    /// The collection of Komfo clients.
     /// </returns>
     IEnumerable<KomfoClient> GetKomfoClients();
 
     /// <summary>
-    /// Gets the fenrarix client.
+    /// Gets the Komfo client.
     /// </summary>
-    /// <param name="fenrarixClientId">The fenrarix client identifier.</param>
+    /// <param name="komfoClientId">The Komfo client identifier.</param>
     /// <returns>
-    /// The Fenrarix client.
+    /// The Komfo client.
     /// </returns>
-    KomfoClient GetKomfoClient(Guid fenrarixClientId);
+    KomfoClient GetKomfoClient(Guid komfoClientId);
 
     /// <summary>
-    /// Gets the fenrarix client.
+    /// Gets the Komfo client.
     /// </summary>
-    /// <param name="fenrarixClientName">Name of the fenrarix client.</param>
+    /// <param name="komfoClientName">Name of the Komfo client.</param>
     /// <returns>
-    /// The Fenrarix client.
+    /// The Komfo client.
     /// </returns>
-    KomfoClient GetKomfoClient(string fenrarixClientName);
+    KomfoClient GetKomfoClient(string komfoClientName);
 
     /// <summary>
-    /// Creates the fenrarix client.
+    /// Creates the Komfo client.
     /// </summary>
-    /// <param name="fenrarixClient">The fenrarix client.</param>
-    void CreateKomfoClient(KomfoClient fenrarixClient);
+    /// <param name="komfoClient">The Komfo client.</param>
+    void CreateKomfoClient(KomfoClient komfoClient);
 
     /// <summary>
-    /// Updates the fenrarix client.
+    /// Updates the Komfo client.
     /// </summary>
-    /// <param name="fenrarixClient">The fenrarix client.</param>
-    void UpdateKomfoClient(KomfoClient fenrarixClient);
+    /// <param name="komfoClient">The Komfo client.</param>
+    void UpdateKomfoClient(KomfoClient komfoClient);
   }
 }
