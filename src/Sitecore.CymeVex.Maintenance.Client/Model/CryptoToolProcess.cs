@@ -36,7 +36,7 @@ namespace Sitecore.CymeVex.Maintenance.Client.Model
 
         protected void DoRun()
         {
-            using(var tSite = new SiteContextSwitcher(SiteContext.GetSite("shell")))
+            using(new SiteContextSwitcher(SiteContext.GetSite("shell")))
             {
                 using(new SecurityDisabler())
                 {
